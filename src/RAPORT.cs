@@ -1,0 +1,53 @@
+using System.IO;
+using System.Drawing.Imaging;
+using System.Windows.Forms;
+using FenbeNia;
+using SQLData;
+using Navireo_files;
+using fastJSON;
+
+
+namespace FenbeNia
+{
+    class RAPORT
+    {
+
+        /// <summary>
+        /// Path is relative to the working directory. This throws if the file does not exist.
+        /// </summary>
+        public string open(string file) 
+        {
+
+            FileStream ab = File.Open("_log/"+file, FileMode.Open);
+            StreamReader bo = new StreamReader(ab);
+            string cc = bo.ReadToEnd();
+            ab.Close();
+            return cc;
+        
+        }
+
+        /// <summary>
+        /// The file ends up holding only outx. CreateText truncates, so any earlier content is
+        /// replaced.
+        /// </summary>
+        public void SAVE(string asc, string outx)
+        {
+            if (!File.Exists("_log/_" + asc + "_log.log")) 
+            {
+                // Create returns an open stream, so it is closed at once before the file is
+                // reopened for writing.
+                File.Create("_log/_" + asc + "_log.log").Close();
+            }
+
+            try
+            {
+                FileInfo ad = new FileInfo("_log/_" + asc + "_log.log");
+                StreamWriter bf = ad.CreateText();
+                bf.WriteLine(outx);
+                bf.Close();
+            }
+            catch { }
+        }
+
+    }
+}
