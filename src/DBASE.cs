@@ -232,7 +232,7 @@ namespace FenbeNia
             }
         }
 
-        public void EXECUTE_SELECT(String query, String dbase)
+        public int EXECUTE_SELECT(String query, String dbase)
         {
             try
             {
@@ -256,6 +256,7 @@ namespace FenbeNia
                 EXECUTE_SELECT_FAILURE++;
                 error_list.Add("SELECT|" + query + " ERROR !\n\n" + sqlEx.ToString());
             }
+            return num;
         }
 
         public int GET_ROWS_COUNT()

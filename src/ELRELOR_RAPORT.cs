@@ -1,8 +1,6 @@
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 using FenbeNia;
-using SQLData;
-using Navireo_files;
 
 
 

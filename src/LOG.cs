@@ -6,8 +6,6 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using System.Threading;
 using FenbeNia;
-using SQLData;
-using Navireo_files;
 using ftp_Client;
 
 

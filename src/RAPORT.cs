@@ -2,9 +2,6 @@ using System.IO;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 using FenbeNia;
-using SQLData;
-using Navireo_files;
-using fastJSON;
 
 
 namespace FenbeNia

@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using System.Threading;
 using System.Collections;
 using FenbeNia;
-using SQLData;
-using Navireo_files;
 using ftp_Client;
 
 namespace FenbeNia

@@ -1,0 +1,6 @@
+namespace FenbeNia
+{
+    class VERSION
+    {
+    }
+}
