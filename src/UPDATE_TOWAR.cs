@@ -105,6 +105,8 @@ namespace FenbeNia
             if (dbase.GET_ROWS_COUNT() > 0)
             {
                 this.itemId = itemId;
+                this.itemId_not_for_shop = 0;
+                this.zamowiona_ilosc_u_dostawcy = 0;
                 // The event is never set, so the loop always ends through thread termination; the
                 // 10 ms wait only paces the DoEvents calls.
                 var done = new ManualResetEvent(false);

@@ -74,7 +74,8 @@ namespace FenbeNia.Tests
         {
             Dictionary<string, object> last = null;
             foreach (var r in Requests(command))
-                if (Tags(r).ContainsKey("itemId") && (string)Tags(r)["itemId"] == itemId.ToString()) last = Tags(r);
+                foreach (string key in new[] { "itemId", "tw_Id", "tc_IdTowar", "tw_id" })
+                    if (Tags(r).ContainsKey(key) && (string)Tags(r)[key] == itemId.ToString()) last = Tags(r);
             return last;
         }
     }
