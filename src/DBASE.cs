@@ -684,6 +684,12 @@ namespace FenbeNia
         {
             try
             {
+                CREATE_TRIGGER_KROLIK("CREATE TABLE ElreLor_DocChange(itemId INT,type INT,LastUpdate INT NOT NULL DEFAULT(0))", "ElreLor_DocChange");
+            }
+            catch
+            { }
+            try
+            {
                 CREATE_TRIGGER_KROLIK("SELECT name FROM sysobjects WHERE name = 'ElreLor_khKontrahent_update' AND type = 'TR'", "sysobjects");
                 String nazwa_triggera = null;
                 try
