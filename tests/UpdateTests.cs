@@ -45,5 +45,181 @@ namespace FenbeNia.Tests
             Assert.AreEqual("True", Shop.Last("UPDATE_9", 5)["is_gratis"]);
             Assert.IsTrue(((string)Shop.Last("UPDATE_1", 5)["kpl_avl"]) == "2");
         }
+
+        static int Count(string command) { return Shop.Requests(command).Count; }
+
+        static void Update(int itemId)
+        {
+            new UPDATE_TOWAR().UPDATE(itemId);
+        }
+
+        static void Reload()
+        {
+            new RELOAD_ALL().RELOAD();
+        }
+
+        [Test]
+        public void UnchangedPicturesAndDescriptionsAreSkipped()
+        {
+            Update(1);
+            int pictures = Count("UPDATE_8");
+            File.Delete("ftp/sklep/_opisy/1.html");
+            Update(1);
+            Assert.AreEqual(pictures, Count("UPDATE_8"));
+            Assert.IsFalse(File.Exists("ftp/sklep/_opisy/1.html"));
+
+            Erp.Run("update tw__Towar set tw_Charakter='<p>Nowy opis</p>' where tw_Id=1");
+            Erp.Run("insert into tw_ZdjecieTw select 2, 1, 0, zd_Zdjecie from tw_ZdjecieTw where zd_Id=1");
+            Update(1);
+            Erp.Run("delete from tw_ZdjecieTw where zd_Id=2");
+            Assert.AreEqual("<p>Nowy opis</p>", File.ReadAllText("ftp/sklep/_opisy/1.html"));
+            Assert.AreEqual(pictures + 2, Count("UPDATE_8"));
+            Assert.IsTrue(File.Exists("ftp/sklep/_pic/1_1.jpg"));
+            Assert.IsFalse(File.Exists("_pic/1_1.jpg"), "uploaded pictures are removed");
+        }
+
+        [Test]
+        public void StockComesFromOneSeveralOrTheFeatureChosenWarehouse()
+        {
+            Update(1);
+            Assert.AreEqual("10", Shop.Last("UPDATE_3", 1)["avl"]);
+
+            SYSTEM.SaveIni("navireo_move_ws", "True");
+            SYSTEM.SaveIni("navireo_ws_cecha1", "Promocja,Hurt");
+            SYSTEM.SaveIni("navireo_ws_mag1_magazyn", "2");
+            Reload();
+            Update(1);
+            Assert.AreEqual("35", Shop.Last("UPDATE_3", 1)["avl"], "feature Hurt takes warehouse 2");
+            SYSTEM.SaveIni("navireo_move_ws", "False");
+
+            new Ini.IniFile("\\fenbenia.ini").IniWriteValue("magazynyERP_DEMO", "num", "2");
+            new Ini.IniFile("\\fenbenia.ini").IniWriteValue("magazynyERP_DEMO", "0", "1|True");
+            new Ini.IniFile("\\fenbenia.ini").IniWriteValue("magazynyERP_DEMO", "1", "2|True");
+            using (Setting.Set("all_mag_akt", "True"))
+            {
+                Reload();
+                Update(1);
+            }
+            Reload();
+            var all = Shop.Last("UPDATE_17", 1);
+            Assert.AreEqual("2", all["num"]);
+            Assert.AreEqual("40", all["st_Stan1"]);
+            Assert.AreEqual("45", Shop.Last("UPDATE_3", 1)["avl"]);
+        }
+
+        [Test]
+        public void SwitchesAndOptionsShapeTheUpdate()
+        {
+            using (Setting.Set("upd3", "False"))
+            using (Setting.Set("upd6", "False"))
+            using (Setting.Set("price_recount", "True"))
+            {
+                Reload();
+                Update(1);
+            }
+            Assert.IsNotNull(Shop.Last("UPDATE_4_remove", 1));
+            Assert.IsNotNull(Shop.Last("UPDATE_7_remove", 1));
+            Assert.AreEqual("szt.", Shop.Last("UPDATE_2", 1)["price_recount"]);
+
+            using (Setting.Set("export_adt_c_opt", "True"))
+            using (Setting.Set("export_adt_c_desc", "Promocja"))
+            {
+                Reload();
+                Update(1);
+                Update(5);
+            }
+            Reload();
+            Assert.AreEqual("False", Shop.Last("ACTIVE", 1)["active"], "without the feature");
+            Assert.AreEqual("True", Shop.Last("ACTIVE", 5)["active"], "with the feature");
+
+            Update(99);
+            Assert.IsNotNull(Shop.Last("SWITCH_OFF", 99));
+        }
+
+        [Test]
+        public void RejectedNameEndsTheProductWithAnError()
+        {
+            Erp.Run("update tw__Towar set tw_Nazwa='' where tw_Id=3");
+            Update(3);
+            Erp.Run("update tw__Towar set tw_Nazwa='Kabel zasilający' where tw_Id=3");
+            Assert.IsNotNull(Shop.Last("ERROR_NAME", 3));
+            Assert.AreEqual("błąd aktualizacji", Program.Form.listView1.Items[0].SubItems[1].Text);
+            StringAssert.StartsWith("Blad walidacji kodu", MainForm.update_error_reason.Trim());
+            Reload();
+        }
+
+        [Test]
+        public void OnlyBlockedProductsAreUpdatedWhenChosen()
+        {
+            new LOG().clear_last_update();
+            int ends = Count("UPDATE_END");
+            Program.Form.update_non_active_only = true;
+            new UPDATE_TOWAR().akt_line();
+            Pump(() => Count("UPDATE_END") > ends, 60);
+            Pump(() => false, 1);
+            Program.Form.update_non_active_only = false;
+            Assert.AreEqual(ends + 1, Count("UPDATE_END"));
+            Assert.IsNotNull(Shop.Last("UPDATE_END", 2));
+        }
+
+        [Test]
+        public void OrdersParcelsAndRemovedTransactionsAreSentOnce()
+        {
+            Erp.Run("insert into dok__Dokument(dok_Id,dok_Typ,dok_NrPelny,dok_NrPelnyOryg,dok_Podtytul,dok_PlatnikId) values(10,2,'FS 9/2026','ID zamówienia:1003','NP:PN1',3)");
+            Erp.Run("insert into dok__Dokument(dok_Id,dok_Typ,dok_NrPelny,dok_NrPelnyOryg,dok_Podtytul,dok_PlatnikId) values(11,2,'FS 10/2026','ID zamówienia:1003','NP:PN2',3)");
+            new DBASE().insert("ElreLor_removed_tran", "tran_name", "'ZK 5/2026'");
+            int parcels = Count("TRAN_SEND_SHIPP_NUMBER");
+            Update(1);
+            Update(1);
+            Update(1);
+            var replies = Shop.Requests("TRAN_SEND_SHIPP_NUMBER");
+            Assert.AreEqual(parcels + 2, replies.Count);
+            Assert.AreEqual("|PN1", replies[replies.Count - 1]["reply"], "the shop already holds a number");
+            Assert.AreEqual(1, Shop.Requests("TRAN_REMOVED").FindAll(r => (string)Shop.Tags(r)["tran_name"] == "ZK 5/2026").Count);
+            Assert.IsNull(Erp.Value("select tran_name from ElreLor_removed_tran"));
+        }
+
+        [Test]
+        public void EnginesChosenBySetupIni()
+        {
+            File.WriteAllText("setup.ini", "[setup]\nupdate_towar=PrepareDataDoDo\n");
+            Reload();
+            Update(1);
+            Assert.AreEqual("2", Shop.Last("SpecialLocalization", 1)["x"]);
+            Assert.AreEqual("1", Shop.Last("SpecialLocalization", 1)["h_RodzicId_1"]);
+
+            File.WriteAllText("setup.ini", "[setup]\nupdate_towar=PrepareDataSpec\n");
+            Erp.Run("delete from ElreLor_Pic where Pic_Id=1");
+            Reload();
+            Update(1);
+            File.Delete("setup.ini");
+            Reload();
+            var filters = Shop.Last("UPDATE_18", 1);
+            Assert.AreEqual("E27", filters["options1"]);
+            Assert.AreEqual("M", filters["options2"]);
+            Assert.IsNotNull(Shop.Last("UPDATE_19", 1));
+            StringAssert.Contains("Lampa biurkowa", (string)Shop.Last("UPDATE_20", 1)["opis"]);
+            Assert.AreEqual("Q3phcm55", Shop.Last("UPDATE_1", 1)["tw_symbol"], "symbol from tw_Pole1");
+        }
+
+        [Test]
+        public void DictionariesReachTheShop()
+        {
+            UPDATE_TOWAR update = new UPDATE_TOWAR();
+            update.cecha();
+            update.opis_cen();
+            update.storage();
+            var last = Shop.Requests(null);
+            Assert.AreEqual("Kolor", Shop.Tags(last[last.Count - 4])["twp_Nazwa1"]);
+            Assert.AreEqual("Hurtowa", Shop.Tags(last[last.Count - 3])["twp_NazwaCeny2"]);
+            Assert.AreEqual("Magazyn hurtowy", Shop.Tags(last[last.Count - 2])["mag_Nazwa2"]);
+            Assert.AreEqual("Gdańsk", Shop.Tags(last[last.Count - 1])["adr_Miejscowosc2"]);
+            Assert.AreEqual("UPDATE_MAG_DATA", last[last.Count - 1]["command"]);
+
+            update.upload_data("UPDATE_7", "1^a|2^b|");
+            var rows = Shop.Tags(Shop.Requests("UPDATE_7")[Count("UPDATE_7") - 1]);
+            Assert.AreEqual("2", rows["num"]);
+            Assert.AreEqual("b", rows["data_1_1"]);
+        }
     }
 }
