@@ -2387,7 +2387,7 @@ namespace FenbeNia
                 {
                     /* test wznawiania */
                     try { UPDATE_TOWAR.tw_upd_start = int.Parse(log.read_pos_log().ToString()); }
-                    catch { }
+                    catch { UPDATE_TOWAR.tw_upd_start = 0; }
                     if (UPDATE_TOWAR.tw_upd_start > 0)
                     {
                         COMMX cx23 = new COMMX();

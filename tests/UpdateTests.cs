@@ -221,5 +221,24 @@ namespace FenbeNia.Tests
             Assert.AreEqual("2", rows["num"]);
             Assert.AreEqual("b", rows["data_1_1"]);
         }
+
+        [Test]
+        public void FtpFailureIsLoggedAndTheDescriptionTriedAgain()
+        {
+            Erp.Run("delete from ElreLor_description where itemId=1");
+            File.Delete("ftp/sklep/_opisy/1.html");
+            string log = "_log/_ftp_" + DateTime.Now.ToString("MM_dd_yy") + ".log";
+            File.Delete(log);
+            using (Setting.Set("host", "127.0.0.1:1"))
+            {
+                Reload();
+                Update(1);
+            }
+            Reload();
+            Assert.IsTrue(File.Exists(log));
+            Assert.IsNull(Erp.Value("select crc from ElreLor_description where itemId=1"));
+            Update(1);
+            Assert.IsTrue(File.Exists("ftp/sklep/_opisy/1.html"));
+        }
     }
 }
