@@ -7,6 +7,7 @@ using System.Management;
 using System.Threading;
 using System.Text;
 using System.Security.Cryptography;
+using System.Net;
 using ftp_Client;
 namespace FenbeNia
 {
@@ -2418,6 +2419,12 @@ namespace FenbeNia
                     string sptx = null;
                     try
                     {
+                        // Without an answer from the shop the generic handler below shows it and
+                        // retries in 10 seconds.
+                        if (this.check_connection() == 0)
+                        {
+                            throw new WebException("Brak połączenia ze sklepem");
+                        }
                         // Fetches the row at offset pos of the same ordered list used for the
                         // count; when pos passes the end the indexing throws
                         // IndexOutOfRangeException, which is handled below as the normal end of

@@ -106,5 +106,15 @@ namespace FenbeNia.Tests
             Assert.AreEqual("", File.ReadAllText("_error_log/_errorlog.log"));
             StringAssert.StartsWith("Raport o powstałym błędzie", Find<Label>(Program.Form, "status_label").Text);
         }
+
+        [Test]
+        public void ReportsAreWrittenAndReadBack()
+        {
+            RAPORT raport = new RAPORT();
+            raport.SAVE("akt", "Zaktualizowano 5 towarów");
+            raport.SAVE("akt", "Zaktualizowano 1 towar");
+            Assert.AreEqual("Zaktualizowano 1 towar" + Environment.NewLine, raport.open("_akt_log.log"));
+            Assert.Throws<FileNotFoundException>(delegate { raport.open("_brak_log.log"); });
+        }
     }
 }

@@ -113,6 +113,7 @@ namespace FenbeNia.Tests
             using (Setting.Set("upd3", "False"))
             using (Setting.Set("upd6", "False"))
             using (Setting.Set("price_recount", "True"))
+            using (Setting.Set("state_mag_recount", "True"))
             {
                 Reload();
                 Update(1);
@@ -120,6 +121,7 @@ namespace FenbeNia.Tests
             Assert.IsNotNull(Shop.Last("UPDATE_4_remove", 1));
             Assert.IsNotNull(Shop.Last("UPDATE_7_remove", 1));
             Assert.AreEqual("szt.", Shop.Last("UPDATE_2", 1)["price_recount"]);
+            Assert.AreEqual("10", Shop.Last("UPDATE_3", 1)["avl"]);
 
             using (Setting.Set("export_adt_c_opt", "True"))
             using (Setting.Set("export_adt_c_desc", "Promocja"))
@@ -239,6 +241,25 @@ namespace FenbeNia.Tests
             Assert.IsNull(Erp.Value("select crc from ElreLor_description where itemId=1"));
             Update(1);
             Assert.IsTrue(File.Exists("ftp/sklep/_opisy/1.html"));
+        }
+
+        [Test]
+        public void ShopWithoutAnswerIsShownAndRetried()
+        {
+            new LOG().clear_last_update();
+            UPDATE_TOWAR update = new UPDATE_TOWAR();
+            Label status = (Label)Program.Form.Controls.Find("status_label", true)[0];
+            new SEND().SetHostLink("http://127.0.0.1:1");
+            try
+            {
+                update.akt_line();
+                Pump(() => status.Text.Contains("Brak połączenia ze sklepem"), 30);
+                StringAssert.Contains("Wznawianie za 10 sekund", status.Text);
+                System.Windows.Forms.Timer retry = (System.Windows.Forms.Timer)typeof(UPDATE_TOWAR).GetField("Clock_update", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(update);
+                Assert.IsTrue(retry.Enabled);
+                retry.Stop();
+            }
+            finally { new SEND().READ_SETUP(); }
         }
     }
 }
