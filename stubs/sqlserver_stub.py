@@ -11,6 +11,7 @@ as entries, bit literals). Column types follow the declared SQLite column types.
 import argparse
 import datetime
 import decimal
+import os
 import re
 import socketserver
 import sqlite3
@@ -396,7 +397,6 @@ def main():
     parser.add_argument('--fresh', help='SQL script to create the database from, replacing the file')
     args = parser.parse_args()
     if args.fresh:
-        import os
         if os.path.exists(args.db):
             os.remove(args.db)
         conn = sqlite3.connect(args.db)

@@ -24,7 +24,7 @@ namespace FenbeNia.Tests
         public void CustomersAreSentOneACallOnceEach()
         {
             new USER().Export();
-            var first = Shop.Tags(Shop.Requests("INSERT_USER")[Shop.Requests("INSERT_USER").Count - 1]);
+            var first = Shop.Latest("INSERT_USER");
             Assert.AreEqual("2", first["a"]);
             Assert.AreEqual("jan.kowalski@example.com", first["b"]);
             Assert.AreEqual("Jan", first["imie"]);
@@ -53,7 +53,7 @@ namespace FenbeNia.Tests
                 new USER().Export();
             }
             Assert.AreEqual("2", Erp.Value("select group_concat(kh_Id) from ElreLor_user"), "attribute 1 only");
-            Assert.AreEqual("Hurtownik", Shop.Tags(Shop.Requests("INSERT_USER")[Shop.Requests("INSERT_USER").Count - 1])["cecha"]);
+            Assert.AreEqual("Hurtownik", Shop.Latest("INSERT_USER")["cecha"]);
         }
 
         [Test]
@@ -73,11 +73,11 @@ namespace FenbeNia.Tests
             Assert.AreEqual("0", Erp.Value("select type from ElreLor_DocChange where itemId=4"), "refused: stays new");
 
             new ExportDocStatus().export();
-            Assert.AreEqual("FS 2/2026", Shop.Tags(Shop.Requests("InsertDoc")[Shop.Requests("InsertDoc").Count - 1])["dok_NrPelny"]);
+            Assert.AreEqual("FS 2/2026", Shop.Latest("InsertDoc")["dok_NrPelny"]);
             Assert.AreEqual("1", Erp.Value("select type from ElreLor_DocChange where itemId=4"));
 
             new ExportDocStatus().export();
-            var update = Shop.Tags(Shop.Requests("UpdateDoc")[Shop.Requests("UpdateDoc").Count - 1]);
+            var update = Shop.Latest("UpdateDoc");
             Assert.AreEqual("4", update["external_doc_id"]);
             Assert.AreEqual("200,0000", update["nzf_Wartosc"], "246 less 46 paid");
             Assert.AreNotEqual("0", Erp.Value("select LastUpdate from ElreLor_DocChange where itemId=4"), "waits an hour");
@@ -85,7 +85,7 @@ namespace FenbeNia.Tests
             Erp.Run("insert into nz_FinanseSplata values(2, 1, 200)");
             Erp.Run("update ElreLor_DocChange set LastUpdate=0");
             new ExportDocStatus().export();
-            Assert.AreEqual("0,0000", Shop.Tags(Shop.Requests("UpdateDoc")[Shop.Requests("UpdateDoc").Count - 1])["nzf_Wartosc"]);
+            Assert.AreEqual("0,0000", Shop.Latest("UpdateDoc")["nzf_Wartosc"]);
             Assert.IsNull(Erp.Value("select itemId from ElreLor_DocChange where itemId=4"), "paid: removed");
             Erp.Run("delete from nz_FinanseSplata where nzs_Id=2");
         }
@@ -109,14 +109,14 @@ namespace FenbeNia.Tests
         {
             Erp.Run("insert into ElreLor_DocChange(itemId,type) values(2,2)");
             new ExportDiscountUser().export();
-            var terms = Shop.Tags(Shop.Requests("UpdateUserData")[Shop.Requests("UpdateUserData").Count - 1]);
+            var terms = Shop.Latest("UpdateUserData");
             Assert.AreEqual("2", terms["kh_id"]);
             Assert.AreEqual("5,0000", terms["percent"]);
             Assert.AreEqual("1", terms["kh_IdFormaP"]);
             Assert.IsNull(Erp.Value("select itemId from ElreLor_DocChange where type=2"));
 
             new ExportDiscountUser().exportByUserId(2, 7);
-            terms = Shop.Tags(Shop.Requests("UpdateUserData")[Shop.Requests("UpdateUserData").Count - 1]);
+            terms = Shop.Latest("UpdateUserData");
             Assert.AreEqual("7", terms["command_id"]);
             Assert.AreEqual("14", terms["kh_IdFormaP"], "payment term of the payment form");
         }

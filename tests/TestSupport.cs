@@ -69,6 +69,13 @@ namespace FenbeNia.Tests
             return (Dictionary<string, object>)request["tags"];
         }
 
+        /// <summary>The tags of the last request of that command.</summary>
+        public static Dictionary<string, object> Latest(string command)
+        {
+            var all = Requests(command);
+            return Tags(all[all.Count - 1]);
+        }
+
         /// <summary>The tags of the last request of that command for that item, or null.</summary>
         public static Dictionary<string, object> Last(string command, int itemId)
         {

@@ -219,7 +219,7 @@ namespace FenbeNia.Tests
             Assert.AreEqual("UPDATE_MAG_DATA", last[last.Count - 1]["command"]);
 
             update.upload_data("UPDATE_7", "1^a|2^b|");
-            var rows = Shop.Tags(Shop.Requests("UPDATE_7")[Count("UPDATE_7") - 1]);
+            var rows = Shop.Latest("UPDATE_7");
             Assert.AreEqual("2", rows["num"]);
             Assert.AreEqual("b", rows["data_1_1"]);
         }
