@@ -62,8 +62,7 @@ namespace FenbeNia
                 dat = System.DateTime.Now.ToString("HH/mm/ss");
             }
 
-            // ASCII encoding writes any non-ASCII character, such as Polish letters, as '?'.
-            ASCIIEncoding encoding = new ASCIIEncoding();
+            UTF8Encoding encoding = new UTF8Encoding();
             try
             {
                 FileStream inStream4 = File.Open("_log/_ftp_" + dni.ToString() + ".log", FileMode.Open);
@@ -76,8 +75,7 @@ namespace FenbeNia
             string message = dat + " " + logtext;
 
             byte[] data = encoding.GetBytes(message.ToString() + "\n" + data_logu_old);
-            // The stream opens without truncation and writes from offset 0.
-            FileStream outStream4 = new FileStream("_log/_ftp_" + dni.ToString() + ".log", FileMode.OpenOrCreate, FileAccess.Write);
+            FileStream outStream4 = new FileStream("_log/_ftp_" + dni.ToString() + ".log", FileMode.Create, FileAccess.Write);
             outStream4.Write(data, 0, data.Length);
             outStream4.Flush();
             outStream4.Close();
@@ -107,15 +105,16 @@ namespace FenbeNia
 
         public void report()
         {
-
+            // Set only once the report has been uploaded.
+            bool wyslano = false;
             try
             {
                 MAIN_DATA MAIN_DATA = new MAIN_DATA();
-                // Colons are not allowed in Windows file names, so they become dots in the copy's
-                // time stamp.
-                string dat = System.DateTime.Now.ToString().Replace(":", ".");
+                // Colons are not allowed in Windows file names and a date separator such as a
+                // slash would name a folder, so the copy's time stamp has a fixed form with dots.
+                string dat = System.DateTime.Now.ToString("dd.MM.yyyy HH.mm.ss");
                 System.IO.File.Copy("_error_log/_errorlog.log", "_error_log/_error_log[" + dat + "].log");
-                var ftp = new ftp_Client.FtpClient("errors.vendor.example", "error_upload", "<FTP_PASSWORD>", "httpdocs");
+                var ftp = new ftp_Client.FtpClient("errors.vendor.example", MAIN_DATA.load_inistring("setup", "raport_user"), MAIN_DATA.load_inistring("setup", "raport_pass"), "httpdocs");
                 ftp.Login();
                 try
                 {
@@ -127,11 +126,17 @@ namespace FenbeNia
                 ftp.ChangeDir(MAIN_DATA.load_inistring("setup", "host"));
                 ftp.Upload("_error_log/_error_log[" + dat + "].log", true);
                 ftp.Close();
+                wyslano = true;
                 System.IO.File.Delete("_error_log/_error_log[" + dat + "].log");
             }
             catch { }
-            // The balloon is shown and the log is cleared even when the copy or upload failed,
-            // because the catch above swallows every error.
+            if (!wyslano)
+            {
+                // A failed copy or upload keeps the error log for the next report.
+                MainForm.TheMainForm.baloon_flag = "error";
+                MainForm.TheMainForm.show_baloon("", "Nie udało się wysłać raportu o błędzie do producenta aplikacji.\nLog błędów pozostaje w katalogu _error_log");
+                return;
+            }
             MainForm.TheMainForm.show_baloon("", "Raport o powstałym błędzie został wysłany do producenta aplikacji.\nSkontaktuj się z producentem aplikacji odnośnie dalszych wskazówek");
             // This blocks the calling thread for 10 seconds before the error log is emptied.
             Thread.Sleep(10000);
@@ -207,7 +212,7 @@ namespace FenbeNia
                     dat = System.DateTime.Now.ToString("HH/mm/ss");
                 }
 
-                ASCIIEncoding encoding = new ASCIIEncoding();
+                UTF8Encoding encoding = new UTF8Encoding();
                 FileStream inStream4 = File.Open("_log/_trace_log.log", FileMode.Open);
                 StreamReader vstup4 = new StreamReader(inStream4);
                 data_logu_old = vstup4.ReadToEnd();
@@ -216,7 +221,7 @@ namespace FenbeNia
                 string message = dat + " " + logtext;
 
                 byte[] data = encoding.GetBytes(message.ToString() + "\n" + data_logu_old);
-                FileStream outStream4 = new FileStream("_log/_trace_log.log", FileMode.OpenOrCreate, FileAccess.Write);
+                FileStream outStream4 = new FileStream("_log/_trace_log.log", FileMode.Create, FileAccess.Write);
                 outStream4.Write(data, 0, data.Length);
                 outStream4.Flush();
                 outStream4.Close();
@@ -242,7 +247,7 @@ namespace FenbeNia
                         dat = System.DateTime.Now.ToString("HH/mm/ss");
                     }
 
-                    ASCIIEncoding encoding = new ASCIIEncoding();
+                    UTF8Encoding encoding = new UTF8Encoding();
                     FileStream inStream4 = File.Open("_log/_log.log", FileMode.Open);
                     StreamReader vstup4 = new StreamReader(inStream4);
                     data_logu_old = vstup4.ReadToEnd();
@@ -251,7 +256,7 @@ namespace FenbeNia
                     string message = dat + " " + logtext;
 
                     byte[] data = encoding.GetBytes(message.ToString() + "\n" + data_logu_old);
-                    FileStream outStream4 = new FileStream("_log/_log.log", FileMode.OpenOrCreate, FileAccess.Write);
+                    FileStream outStream4 = new FileStream("_log/_log.log", FileMode.Create, FileAccess.Write);
                     outStream4.Write(data, 0, data.Length);
                     outStream4.Flush();
                     outStream4.Close();
@@ -291,23 +296,18 @@ namespace FenbeNia
         {
             try
             {
-                // A missing file is only created empty, and data is written only when the file
-                // already existed.
+                // A missing file is created first; the data replaces the whole content.
                 if (!File.Exists(file))
                 {
                     File.Create(file).Close();
                 }
-                else
-                {
-                    ASCIIEncoding encoding = new ASCIIEncoding();
+                UTF8Encoding encoding = new UTF8Encoding();
 
-                    byte[] dataff = encoding.GetBytes(data);
-                    // Without truncation, a shorter write leaves the old file's tail after it.
-                    FileStream outStream4 = new FileStream(file, FileMode.OpenOrCreate, FileAccess.Write);
-                    outStream4.Write(dataff, 0, dataff.Length);
-                    outStream4.Flush();
-                    outStream4.Close();
-                }
+                byte[] dataff = encoding.GetBytes(data);
+                FileStream outStream4 = new FileStream(file, FileMode.Create, FileAccess.Write);
+                outStream4.Write(dataff, 0, dataff.Length);
+                outStream4.Flush();
+                outStream4.Close();
             }
             catch { }
         }

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using NUnit.Framework;
 
@@ -98,13 +100,23 @@ namespace FenbeNia.Tests
         }
 
         [Test]
-        public void ErrorReportShowsItsBalloonAndEmptiesTheLog()
+        public void ErrorLogIsSavedWholeAndKeptWhenTheReportCannotBeSent()
         {
-            new LOG().save_error_log("Blad aktualizacji towaru 1");
-            Assert.AreNotEqual("", File.ReadAllText("_error_log/_errorlog.log"));
-            new LOG().report();
-            Assert.AreEqual("", File.ReadAllText("_error_log/_errorlog.log"));
-            StringAssert.StartsWith("Raport o powstałym błędzie", Find<Label>(Program.Form, "status_label").Text);
+            LOG log = new LOG();
+            File.Delete("_error_log/_errorlog.log");
+            log.save_error_log("Blad aktualizacji towaru 12345");
+            Assert.AreEqual("Blad aktualizacji towaru 12345", File.ReadAllText("_error_log/_errorlog.log"), "first save");
+            log.save_error_log("Blad aktualizacji towaru 1");
+            Assert.AreEqual("Blad aktualizacji towaru 1", File.ReadAllText("_error_log/_errorlog.log"), "shorter save");
+
+            foreach (string copy in Directory.GetFiles("_error_log", "_error_log*")) File.Delete(copy);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            try { log.report(); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+            Assert.AreEqual(1, Directory.GetFiles("_error_log", "_error_log*").Length, "copy made with a slash as date separator");
+            Assert.AreEqual("Blad aktualizacji towaru 1", File.ReadAllText("_error_log/_errorlog.log"));
+            StringAssert.StartsWith("Nie udało się wysłać raportu", Find<Label>(Program.Form, "status_label").Text);
         }
 
         [Test]
