@@ -253,6 +253,7 @@ namespace FenbeNia
             }
             catch (SqlException sqlEx)
             {
+                num = 0;
                 EXECUTE_SELECT_FAILURE++;
                 error_list.Add("SELECT|" + query + " ERROR !\n\n" + sqlEx.ToString());
             }
@@ -461,9 +462,7 @@ namespace FenbeNia
                     sq2 += "ON dok_Pozycja ";
                     sq2 += "FOR INSERT,UPDATE ";
                     sq2 += "AS ";
-                    sq2 += "DECLARE @itemId INT ";
-                    sq2 += "SELECT @itemId = (SELECT ob_TowId FROM Inserted) ";
-                    sq2 += "INSERT INTO ElreLor_IDs(itemId,executed) values(@itemId,0)";
+                    sq2 += "INSERT INTO ElreLor_IDs(itemId,executed) SELECT ob_TowId,0 FROM Inserted";
                     try
                     {
                         CREATE_TRIGGER_KROLIK(sq2, "dok_Pozycja");
@@ -488,11 +487,8 @@ namespace FenbeNia
                     sq2 = "CREATE TRIGGER ElreLor_tw_Stan_update ";
                     sq2 += "ON tw_Stan ";
                     sq2 += "FOR UPDATE AS ";
-                    sq2 += "DECLARE @itemIdy INT ";
                     sq2 += "IF UPDATE(st_Stan) ";
-                    sq2 += "SELECT @itemIdy = (SELECT st_TowId FROM Inserted) ";
-                    sq2 += "if(@itemIdy>0) ";
-                    sq2 += "INSERT INTO ElreLor_IDs(itemId,executed) values(@itemIdy,0)";
+                    sq2 += "INSERT INTO ElreLor_IDs(itemId,executed) SELECT st_TowId,0 FROM Inserted WHERE st_TowId>0";
                     try
                     {
                         CREATE_TRIGGER_KROLIK(sq2, "tw_Stan");
@@ -511,10 +507,25 @@ namespace FenbeNia
 
         public void REMOVE_TRIGGER()
         {
+            // Each drop on its own, so a trigger already gone does not keep the others.
             try
             {
                 CREATE_TRIGGER_KROLIK("DROP TRIGGER ElreLor_TwTowar_Update", "tw_Towar");
+            }
+            catch
+            {
+
+            }
+            try
+            {
                 CREATE_TRIGGER_KROLIK("DROP TRIGGER ElreLor_tw_Stan_Update", "tw_Stan");
+            }
+            catch
+            {
+
+            }
+            try
+            {
                 CREATE_TRIGGER_KROLIK("DROP TRIGGER ElreLor_DokPozycja_insert", "Dok_Pozycja");
             }
             catch
@@ -543,9 +554,7 @@ namespace FenbeNia
                     sq2 += "ON tw__Towar ";
                     sq2 += "FOR INSERT,UPDATE ";
                     sq2 += "AS ";
-                    sq2 += "DECLARE @itemId INT; ";
-                    sq2 += "SELECT @itemId = (SELECT top 1 tw_Id FROM Inserted) ";
-                    sq2 += "INSERT INTO ElreLor_IDs(itemId,executed) values(@itemId,0) ";
+                    sq2 += "INSERT INTO ElreLor_IDs(itemId,executed) SELECT tw_Id,0 FROM Inserted ";
                     try
                     {
                         CREATE_TRIGGER_KROLIK(sq2, "tw__Towar");
@@ -651,10 +660,7 @@ namespace FenbeNia
                 sq2 += "CREATE TRIGGER ElreLor_kh_CechaKh_update ";
                 sq2 += "ON kh_CechaKh ";
                 sq2 += "FOR INSERT,UPDATE AS ";
-                sq2 += "DECLARE @itemIdy INT ";
-                sq2 += "SELECT @itemIdy = (SELECT ck_Id FROM Inserted) ";
-                sq2 += "if(@itemIdy>0) ";
-                sq2 += "INSERT INTO ElreLor_IDs(itemId,executed,type) values(@itemIdy,0,1) ";
+                sq2 += "INSERT INTO ElreLor_IDs(itemId,executed,type) SELECT ck_Id,0,1 FROM Inserted WHERE ck_Id>0 ";
                 CREATE_TRIGGER_KROLIK(sq2, "kh_CechaKh");
             }
             catch
@@ -667,12 +673,7 @@ namespace FenbeNia
                 sq3 += "CREATE TRIGGER ElreLor_kh_CechaKh_delete ";
                 sq3 += "ON kh_CechaKh ";
                 sq3 += "FOR DELETE AS ";
-                sq3 += "DECLARE @itemIdy INT ";
-                sq3 += "DECLARE @itemIdx INT ";
-                sq3 += "SELECT @itemIdy = (SELECT ck_IdCecha FROM Deleted) ";
-                sq3 += "SELECT @itemIdx = (SELECT ck_IdKhnt FROM Deleted) ";
-                sq3 += "if(@itemIdy>0) ";
-                sq3 += "INSERT INTO ElreLor_IDs(itemId,executed,type,deleted_itemId) values(@itemIdy,0,1,@itemIdx) ";
+                sq3 += "INSERT INTO ElreLor_IDs(itemId,executed,type,deleted_itemId) SELECT ck_IdCecha,0,1,ck_IdKhnt FROM Deleted WHERE ck_IdCecha>0 ";
                 CREATE_TRIGGER_KROLIK(sq3, "kh_CechaKh");
             }
             catch
@@ -706,10 +707,7 @@ namespace FenbeNia
                     sq6 += "ON kh__Kontrahent ";
                     sq6 += "AFTER UPDATE ";
                     sq6 += "AS  ";
-                    sq6 += "DECLARE @itemId INT  ";
-                    sq6 += "SELECT @itemId = (SELECT kh_Id FROM inserted)  ";
-                    sq6 += "if(@itemId>0) ";
-                    sq6 += "INSERT INTO ElreLor_DocChange(itemId,type) values(@itemId,2) ";
+                    sq6 += "INSERT INTO ElreLor_DocChange(itemId,type) SELECT kh_Id,2 FROM inserted WHERE kh_Id>0 ";
                     try
                     {
                         CREATE_TRIGGER_KROLIK(sq6, "kh__Kontrahent");

@@ -27,11 +27,12 @@ namespace FenbeNia.Tests
         }
 
         [Test]
-        public void TriggersAreRemovedAndCreatedAgainOnce()
+        public void TriggersAreRemovedEvenWhenOneIsGoneAndCreatedAgainOnce()
         {
             DBASE dbase = new DBASE();
             string tables = "select count(*) from sysobjects where type='U' and name like 'ElreLor%'";
             string count = Erp.Value(tables);
+            Erp.Run("DROP TRIGGER ElreLor_TwTowar_Update");
             dbase.REMOVE_TRIGGER();
             dbase.RemoveTriggerUpd10();
             dbase.RemoveTriggerUpdUserData();
