@@ -164,9 +164,8 @@ namespace FenbeNia
             FTP_pass = dx.load_inistring("setup", "pass");
             FTP_patch = dx.load_inistring("setup", "path");
             AKT_MIN_PRICE = dx.load_inistring("setup", "akt_min_price");
-            // Unlike most flags this one is parsed outside a try, so a missing or invalid value
-            // makes the whole method throw here.
-            UPLOAD_PIC = Boolean.Parse(dx.load_inistring("setup", "upload_pic").ToString());            
+            try { UPLOAD_PIC = Boolean.Parse(dx.load_inistring("setup", "upload_pic").ToString()); }
+            catch { }
             INI_domyslna_cena_nazwa = dx.load_inistring("setup", "domyslna_cena_nazwa");
             // An empty setting falls back to net price 1 as the column used for the minimum price
             // filter and the default shop price.
@@ -1582,7 +1581,7 @@ namespace FenbeNia
                             string root = "_pic/" + itemId.ToString() + "_" + counter + ".jpg";
                             if (UPDATE_TOWAR.user_pic_scale == false)
                             {
-                                FileStream PICTURE = new FileStream(root, FileMode.OpenOrCreate, FileAccess.Write);
+                                FileStream PICTURE = new FileStream(root, FileMode.Create, FileAccess.Write);
                                 PICTURE.Write(X, 0, X.Length);
                                 PICTURE.Flush();
                                 PICTURE.Close();
@@ -1598,20 +1597,23 @@ namespace FenbeNia
                                     {
                                         Image resizedImage = ResizeImage(X2, new Size(1600, 1200));
                                         resizedImage.Save(root, System.Drawing.Imaging.ImageFormat.Jpeg);
+                                        resizedImage.Dispose();
                                     }
                                     else if (X2.Height > 1600)
                                     {
                                         Image resizedImage = ResizeImage(X2, new Size(1200, 1600));
                                         resizedImage.Save(root, System.Drawing.Imaging.ImageFormat.Jpeg);
+                                        resizedImage.Dispose();
                                     }
                                     else
                                     {
                                         X2.Save(root, System.Drawing.Imaging.ImageFormat.Jpeg);
                                     }
+                                    X2.Dispose();
                                 }
                                 catch (Exception ex)
                                 {
-                                    FileStream PICTURE = new FileStream(root, FileMode.OpenOrCreate, FileAccess.Write);
+                                    FileStream PICTURE = new FileStream(root, FileMode.Create, FileAccess.Write);
                                     PICTURE.Write(X, 0, X.Length);
                                     PICTURE.Flush();
                                     PICTURE.Close();
@@ -1767,6 +1769,9 @@ namespace FenbeNia
                 int jj = 0;
                 for (int s = 0; s < numx; s++)
                 {
+                    // A column that sets no value (the description, custom fields with upd7 off)
+                    // is left out.
+                    wart = "";
                     switch (IKWT(baza_swith, s, 0))
                     {
                         case "tw_IdKrajuPochodzenia": wart = dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString();
@@ -1812,8 +1817,6 @@ namespace FenbeNia
                         case "tw_nazwa": wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
                         case "tw_symbol": wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
                         case "tw_opis": wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        // With upd7 off wart keeps the previous column value, which is then sent
-                        // under this field's tag.
                         case "tw_Pole1": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
                         case "tw_Pole2": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
                         case "tw_Pole3": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
@@ -2144,6 +2147,7 @@ namespace FenbeNia
                 case 0:
                     if (formx.display_C_OK("Czy napewno chcesz przerwać aktualizację ?"))//close software
                     {
+                        this.timer.Stop();
                         MainForm.TheMainForm.baloon_flag = "warning";
                         MainForm.TheMainForm.show_baloon("akt_aso", " - przerwano\nMożesz ponowić aktualizację ponownie.");
                     }
@@ -2204,16 +2208,16 @@ namespace FenbeNia
                         int test = 0;
                         if (state_mag_recount)
                         {
-                            // Quantities are multiplied by the sales unit number; int.Parse fails
-                            // on a fractional result, which drops the whole list in this mode.
+                            // Quantities are multiplied by the sales unit number; the whole part of
+                            // the result counts toward the item stock.
                             double hap = double.Parse(dbase.dax().Tables["tw_Stan"].Rows[cxl][0].ToString()) * mi;
                             double hap1 = double.Parse(dbase.dax().Tables["tw_Stan"].Rows[cxl][1].ToString()) * mi;
                             test = int.Parse(dbase.dax().Tables["tw_Stan"].Rows[cxl][2].ToString());
                             order += "<st_magId" + cxl + ">" + test.ToString() + "</st_magId" + cxl + ">";
                             order += "<st_Stan" + cxl + ">" + hap.ToString() + "</st_Stan" + cxl + ">";
                             order += "<st_StanRez" + cxl + ">" + hap1.ToString() + "</st_StanRez" + cxl + ">";
-                            int lact_mag = int.Parse(hap.ToString());
-                            int rez_mag = int.Parse(hap1.ToString());
+                            int lact_mag = (int)hap;
+                            int rez_mag = (int)hap1;
                             itemss_stock += (lact_mag - rez_mag);
                         }
                         else
@@ -2248,8 +2252,8 @@ namespace FenbeNia
                         {
                             double hap = double.Parse(dbase.dax().Tables["tw_Stan"].Rows[counter][0].ToString()) * mi;
                             double hap1 = double.Parse(dbase.dax().Tables["tw_Stan"].Rows[counter][1].ToString()) * mi;
-                            int lact_mag = int.Parse(hap.ToString());
-                            int rez_mag = int.Parse(hap1.ToString());
+                            int lact_mag = (int)hap;
+                            int rez_mag = (int)hap1;
                             itemss_stock += (lact_mag - rez_mag);
                         }
                         catch
@@ -2264,6 +2268,7 @@ namespace FenbeNia
                 }
             }
             int cpower = 0;
+            int all_avl = 0;
             string x_mags_data = null;
             this.itemId_avl = itemss_stock;
             ArrayList lista_mag = new ArrayList();
@@ -2275,7 +2280,6 @@ namespace FenbeNia
                 // shown to the user as extra text.
                 dbase.EXECUTE_SELECT("SELECT distinct(ob_MagId),mag_Nazwa FROM dok__Dokument INNER JOIN dok_Pozycja ON dok_Pozycja.ob_DokHanId = dok__Dokument.dok_Id INNER JOIN tw__Towar ON dok_Pozycja.ob_TowId = tw__Towar.tw_Id inner join sl_Magazyn on dok_Pozycja.ob_MagId = sl_Magazyn.mag_Id where (" + varx + ") and tw_Id=" + itemId + "", "distinct(ob_MagId)");
                 int count_i = dbase.GET_ROWS_COUNT();
-                int all_avl = 0;
                 if (count_i > 0)
                 {
                     for (int i = 0; i < count_i; i++)
@@ -2316,8 +2320,7 @@ namespace FenbeNia
                 MainForm.update_prod_additional_data = "\nSprzedano:" + x_mags_data + "\nRazem : " + all_avl.ToString();
             }
             catch { }
-            // all_avl carries only the last warehouse value, not the total shown to the user.
-            string rozmiar = "<itemId>" + itemId.ToString() + "</itemId><avl>" + itemss_stock.ToString() + "</avl><all_avl>" + cpower + "</all_avl>";
+            string rozmiar = "<itemId>" + itemId.ToString() + "</itemId><avl>" + itemss_stock.ToString() + "</avl><all_avl>" + all_avl + "</all_avl>";
             string stan_rezerwacja = rozmiar;
             send("UPDATE_3", stan_rezerwacja);
         }
@@ -2339,8 +2342,8 @@ namespace FenbeNia
             // the previous tick.
             timer.Interval = 300000; /* 5 minutes */
             timer.Start();
-            // The handler is added after Start and on every call, so calling this twice makes each
-            // tick run the handler twice.
+            // A run that starts over at its first item calls this again; the handler stays single.
+            timer.Tick -= new EventHandler(update_check_timer_tick);
             timer.Tick += new EventHandler(update_check_timer_tick);
         }
         void update_check_timer_tick(object sender, EventArgs e)
@@ -2368,6 +2371,12 @@ namespace FenbeNia
         /// </summary>
         public void akt_line()
         {
+            // A restart by the watchdog replaces the run's timer; the old one must not tick on
+            // beside it.
+            if (Clock_update != null)
+            {
+                Clock_update.Stop();
+            }
             Clock_update = new System.Windows.Forms.Timer();
             Clock_update.Interval = 10;
             Clock_update.Start();
@@ -2410,6 +2419,7 @@ namespace FenbeNia
                 }
                 if (this.akt_line_rows_count == 0)
                 {
+                    this.timer.Stop();
                     MainForm.TheMainForm.baloon_flag = "warning";
                     MainForm.TheMainForm.show_baloon("akt", "\nBrak towarów spełniających wybrane kryteria - sprawdź cenę netto w ustawieniach programu.");
                 }
@@ -2491,8 +2501,11 @@ namespace FenbeNia
                         int me = int.Parse(start_xc[0]);
                         this.current_akt_ID = me;
                         // Blocks this UI tick until the item's worker thread ends, while still
-                        // pumping messages inside UPDATE.
+                        // pumping messages inside UPDATE. The watchdog waits meanwhile, so its
+                        // tick cannot start the run again over an item in progress.
+                        this.timer.Stop();
                         UPDATE(me);
+                        this.timer.Start();
                         string ret_data = null;
                         if (this.get_update_error() == 0)
                         {
@@ -2819,6 +2832,9 @@ namespace FenbeNia
                 int jj = 0;
                 for (int s = 0; s < numx; s++)
                 {
+                    // A column that sets no value (the description, custom fields with upd7 off)
+                    // is left out.
+                    wart = "";
                     switch (IKWT(baza_swith, s, 0))
                     {
                         case "tw_IdKrajuPochodzenia": wart = dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString();
@@ -3166,14 +3182,11 @@ namespace FenbeNia
             return (Image)b;
         }
         /// <summary>
-        /// The stream is disposed on return while GDI+ may still read the image lazily from it.
+        /// The stream stays open for the image's lifetime, as GDI+ may read the image lazily from it.
         /// </summary>
         public Image ByteArrayToImage(byte[] byteArrayIn)
         {
-            using (var ms = new MemoryStream(byteArrayIn))
-            {
-                return Image.FromStream(ms);
-            }
+            return Image.FromStream(new MemoryStream(byteArrayIn));
         }
         public int twrodzaj
         {

@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using NUnit.Framework;
@@ -34,6 +36,7 @@ namespace FenbeNia.Tests
                 Assert.IsNotNull(Shop.Last(command, 1), command);
             Assert.AreEqual("0", Shop.Last("UPDATE_END", 1)["error"]);
             Assert.AreEqual("10", Shop.Last("UPDATE_3", 1)["avl"]);
+            Assert.IsFalse(Shop.Last("UPDATE_4", 1).ContainsKey("tw_Charakter"), "the description goes by FTP alone");
             Assert.IsTrue(File.ReadAllText("ftp/sklep/_opisy/1.html").Contains("charset=UTF-8"));
             Assert.IsTrue(File.Exists("ftp/sklep/_pic/1_0.jpg"));
             Assert.IsNotNull(Erp.Value("select crc from ElreLor_description where itemId=1"));
@@ -81,8 +84,11 @@ namespace FenbeNia.Tests
         [Test]
         public void StockComesFromOneSeveralOrTheFeatureChosenWarehouse()
         {
+            Erp.Run("insert into dok_Pozycja values(10, 3, 1, 2, 4)");
             Update(1);
+            Erp.Run("delete from dok_Pozycja where ob_Id=10");
             Assert.AreEqual("10", Shop.Last("UPDATE_3", 1)["avl"]);
+            Assert.AreEqual("7", Shop.Last("UPDATE_3", 1)["all_avl"], "sold from both warehouses");
 
             SYSTEM.SaveIni("navireo_move_ws", "True");
             SYSTEM.SaveIni("navireo_ws_cecha1", "Promocja,Hurt");
@@ -148,6 +154,59 @@ namespace FenbeNia.Tests
             Assert.AreEqual("błąd aktualizacji", Program.Form.listView1.Items[0].SubItems[1].Text);
             StringAssert.StartsWith("Blad walidacji kodu", MainForm.update_error_reason.Trim());
             Reload();
+        }
+
+        static System.Windows.Forms.Timer Watchdog(UPDATE_TOWAR update)
+        {
+            return (System.Windows.Forms.Timer)typeof(UPDATE_TOWAR).GetField("timer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(update);
+        }
+
+        /// <summary>Runs the action, answering each question box that it shows.</summary>
+        static void Answer(DialogResult answer, MethodInvoker action)
+        {
+            System.Windows.Forms.Timer answering = new System.Windows.Forms.Timer { Interval = 50 };
+            answering.Tick += delegate
+            {
+                foreach (Form form in new ArrayList(Application.OpenForms))
+                    if (form.Modal) form.DialogResult = answer;
+            };
+            answering.Start();
+            try { action(); }
+            finally { answering.Stop(); }
+        }
+
+        [Test]
+        public void WatchdogNeitherStartsAProductAgainNorOutlivesItsRun()
+        {
+            new LOG().clear_last_update();
+            int ends = Count("UPDATE_END");
+            UPDATE_TOWAR update = new UPDATE_TOWAR();
+            System.Windows.Forms.Timer watchdog = Watchdog(update);
+            System.Windows.Forms.Timer shorten = new System.Windows.Forms.Timer { Interval = 5 };
+            shorten.Tick += delegate { if (watchdog.Enabled && watchdog.Interval != 20) watchdog.Interval = 20; };
+            shorten.Start();
+            update.akt_line();
+            Pump(() => Count("UPDATE_END") >= ends + 5 && !watchdog.Enabled, 120);
+            Pump(() => false, 1);
+            shorten.Stop();
+            Assert.AreEqual(ends + 5, Count("UPDATE_END"), "ticks during a product");
+            Assert.IsFalse(watchdog.Enabled);
+
+            Label status = (Label)Program.Form.Controls.Find("status_label", true)[0];
+            using (Setting.Set("akt_min_price", "100000"))
+            {
+                Reload();
+                update = new UPDATE_TOWAR();
+                update.akt_line();
+                Pump(() => status.Text.Contains("Brak towarów"), 10);
+            }
+            Reload();
+            Assert.IsFalse(Watchdog(update).Enabled, "nothing to update");
+
+            update = new UPDATE_TOWAR();
+            Watchdog(update).Start();
+            Answer(DialogResult.OK, () => update.COMM(0));
+            Assert.IsFalse(Watchdog(update).Enabled, "run stopped");
         }
 
         [Test]
