@@ -148,8 +148,7 @@ namespace FenbeNia
                     trace += "<kh_ProcKarta>" + dbase.dax().Tables[0].Rows[0]["kh_ProcKredyt"].ToString() + "</kh_ProcKarta>";
                     trace += "<kh_ProcGotowka>" + dbase.dax().Tables[0].Rows[0]["kh_ProcKredyt"].ToString() + "</kh_ProcGotowka>";
 
-                    // Filled from kh_MaxWartKred, not kh_MaxDokKred.
-                    trace += "<kh_MaxDokKred>" + dbase.dax().Tables[0].Rows[0]["kh_MaxWartKred"].ToString() + "</kh_MaxDokKred>";
+                    trace += "<kh_MaxDokKred>" + dbase.dax().Tables[0].Rows[0]["kh_MaxDokKred"].ToString() + "</kh_MaxDokKred>";
                     trace += "<kh_MaxWartDokKred>" + dbase.dax().Tables[0].Rows[0]["kh_MaxWartDokKred"].ToString() + "</kh_MaxWartDokKred>";
                     trace += "<kh_MaxWartKred>" + dbase.dax().Tables[0].Rows[0]["kh_MaxWartKred"].ToString() + "</kh_MaxWartKred>";
                     trace += "<kh_ProcPozostalo>" + dbase.dax().Tables[0].Rows[0]["kh_ProcPozostalo"].ToString() + "</kh_ProcPozostalo>";
@@ -304,11 +303,12 @@ namespace FenbeNia
                     {
                         log.saveTraceLog("export_doc_simple - jest itemId : " + id);
 
-                        // Rows are sorted by nzf_WartoscPierwotna descending, so row 0 is the
-                        // largest original amount. Its id, number, date and value are used below.
+                        // The document's receivable (type 39) and its payments (types 19 and 17)
+                        // are sorted by nzf_WartoscPierwotna descending, so row 0 is the largest
+                        // original amount. Its id, number, date and value are used below.
                         // If there are no rows, Rows[0] throws and the catch only pushes
                         // LastUpdate forward.
-                        dbase.SA("nz__Finanse", "nzf_IdDokumentAuto='" + id + "' and nzf_Typ='39' order by nzf_WartoscPierwotna desc");
+                        dbase.SA("nz__Finanse", "nzf_IdDokumentAuto='" + id + "' and nzf_Typ in ('39','19','17') order by nzf_WartoscPierwotna desc");
 
                         numrec = dbase.GET_ROWS_COUNT();
 
@@ -317,9 +317,9 @@ namespace FenbeNia
                         payment_date = dbase.dax().Tables["nz__Finanse"].Rows[0]["nzf_Data"].ToString();
                         decimal nzf_WartoscPierwotna = Decimal.Parse(dbase.dax().Tables["nz__Finanse"].Rows[0]["nzf_WartoscPierwotna"].ToString().ToString());
 
-                        // With exactly one type 39 row, the amount paid is the sum of its
-                        // nz_FinanseSplata repayments. With more rows, only rows of type 19 and 17
-                        // add their nzf_SplataWaluta.
+                        // With exactly one row, the amount paid is the sum of its nz_FinanseSplata
+                        // repayments. With more rows, only rows of type 19 and 17 add their
+                        // nzf_SplataWaluta.
                         if (numrec == 1)
                         {
                             log.saveTraceLog("export_doc_simple - numrec 1 : nzf_Id : " + nzf_Id);
@@ -389,9 +389,8 @@ namespace FenbeNia
                             { }
 
                             // Sends the remaining balance, for example 1000.00 original minus
-                            // 400.00 paid gives 600.00. The entry is removed only when the paid
-                            // sum equals the original exactly. An overpayment leaves it queued and
-                            // it is resent every hour.
+                            // 400.00 paid gives 600.00. The entry is removed once the paid sum
+                            // reaches the original.
                             trace += "<nzf_Wartosc>" + (nzf_WartoscPierwotna - doc_finances).ToString() + "</nzf_Wartosc>";
                             trace += "<nzf_Data>" + payment_date.ToString() + "</nzf_Data>";
                             trace += "<external_doc_id>" + id + "</external_doc_id>";
@@ -409,10 +408,14 @@ namespace FenbeNia
                                 }
                                 MainForm.TheMainForm.show_baloon("Zaktualizowano dokument", "Zaktualizowano platnosc dla\ndokumentu : " + nzf_NumerPelny);
 
-                                if (nzf_WartoscPierwotna == doc_finances)
+                                if (nzf_WartoscPierwotna <= doc_finances)
                                 {
                                     dbase.delete("ElreLor_DocChange", "itemId='" + id.ToString() + "' and type='1'");
                                 }
+                            }
+                            else
+                            {
+                                dbase.update("ElreLor_DocChange", "LastUpdate=" + unix_time, "itemId=" + id);
                             }
                         }
                         else

@@ -76,6 +76,10 @@ namespace FenbeNia.Tests
             Assert.AreEqual("FS 2/2026", Shop.Latest("InsertDoc")["dok_NrPelny"]);
             Assert.AreEqual("1", Erp.Value("select type from ElreLor_DocChange where itemId=4"));
 
+            ShopUnreachable(() => new ExportDocStatus().export());
+            Assert.AreNotEqual("0", Erp.Value("select LastUpdate from ElreLor_DocChange where itemId=4"), "refused: waits behind the others");
+            Erp.Run("update ElreLor_DocChange set LastUpdate=0");
+
             new ExportDocStatus().export();
             var update = Shop.Latest("UpdateDoc");
             Assert.AreEqual("4", update["external_doc_id"]);
@@ -91,13 +95,19 @@ namespace FenbeNia.Tests
         }
 
         [Test]
-        public void UnpaidDocumentWaitsAndVanishedDocumentIsDropped()
+        public void UnpaidDocumentWaitsReceiptCountsAndVanishedDocumentIsDropped()
         {
             Erp.Run("insert into ElreLor_DocChange(itemId,type) values(3,1)");
             int updates = Shop.Requests("UpdateDoc").Count;
             new ExportDocStatus().export();
             Assert.AreEqual(updates, Shop.Requests("UpdateDoc").Count);
             Assert.AreNotEqual("0", Erp.Value("select LastUpdate from ElreLor_DocChange where itemId=3"));
+
+            Erp.Run("insert into nz__Finanse values(3, 3, 19, 'KP 1/2026', '2026-12-05 10:00:00', 100, 100)");
+            Erp.Run("update ElreLor_DocChange set LastUpdate=0");
+            new ExportDocStatus().export();
+            Erp.Run("delete from nz__Finanse where nzf_Id=3");
+            Assert.AreEqual("23,0000", Shop.Latest("UpdateDoc")["nzf_Wartosc"], "paid by a receipt of the document");
 
             Erp.Run("insert into ElreLor_DocChange(itemId,type) values(99,0)");
             new ExportDocStatus().export();
@@ -113,6 +123,7 @@ namespace FenbeNia.Tests
             Assert.AreEqual("2", terms["kh_id"]);
             Assert.AreEqual("5,0000", terms["percent"]);
             Assert.AreEqual("1", terms["kh_IdFormaP"]);
+            Assert.AreEqual("3", terms["kh_MaxDokKred"]);
             Assert.IsNull(Erp.Value("select itemId from ElreLor_DocChange where type=2"));
 
             new ExportDiscountUser().exportByUserId(2, 7);
