@@ -9,7 +9,7 @@ namespace FenbeNia
         private IContainer components;
         private System.Windows.Forms.Timer timer1;
         /// <summary>
-        /// Counts from 0 to 100. Opacity is fOpacity / 100.
+        /// Counts from 0 to 100, and one more closes the form. Opacity is fOpacity / 100.
         /// </summary>
         private float fOpacity = 0;
 
@@ -52,22 +52,26 @@ namespace FenbeNia
         }
 
         /// <summary>
-        /// Each 10 ms tick adds 1%, so the fade takes about 100 ticks. At full opacity the form
-        /// waits 3 seconds and then closes.
+        /// Each 10 ms tick adds 1%, so the fade takes about 100 ticks. At full opacity the next
+        /// tick comes after 3 seconds and closes the form, which meanwhile still takes a click.
         /// </summary>
         private void timer_tick(object sender, EventArgs e)
         {
             try
             {
                 fOpacity++;
+                if (fOpacity > 100)
+                {
+                    timer1.Enabled = false;
+                    this.Close();
+                    return;
+                }
                 this.Opacity = fOpacity / 100;
 
                 // Exact comparison holds because whole-number steps are exact in a float.
                 if (fOpacity == 100)
                 {
-                    System.Threading.Thread.Sleep(3000);
-                    timer1.Enabled = false;
-                    this.Close();
+                    timer1.Interval = 3000;
                 }
             }
             catch

@@ -140,6 +140,7 @@ namespace FenbeNia
             // read, since the picture is hidden otherwise.
             p.StartInfo.Arguments = "https://downloads.example/" + NAVIREO_LINK;
             p.Start();
+            p.Dispose();
             this.Close();
         }
     }

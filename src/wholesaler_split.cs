@@ -96,6 +96,8 @@ namespace FenbeNia
             catch
             {
             }
+            // Loading the saved values raised the change handlers; nothing has been changed yet.
+            zapisz_zmiany_button.Enabled = false;
         }
 
         private void Zamknij_buttonClick(object sender, System.EventArgs e)
@@ -110,7 +112,7 @@ namespace FenbeNia
                 if (ws_move.Checked == true)
                 {
                     // The selected index and the warehouse id are saved separately. WS_Fill
-                    // restores only the index.
+                    // restores the selection by the id.
                     SYSTEM.SaveIni("navireo_move_ws", ws_move.Checked.ToString());
                     SYSTEM.SaveIni("navireo_ws_mag1_index", ws_mag1.SelectedIndex.ToString());
                     SYSTEM.SaveIni("navireo_ws_mag2_index", ws_mag2.SelectedIndex.ToString());
@@ -125,32 +127,24 @@ namespace FenbeNia
                 // Any exception before this line skips it, so the save button stays enabled.
                 zapisz_zmiany_button.Enabled = false;
             }
-            catch
+            catch (Exception ex)
             {
-
+                MessageBox.Show("Nie udało się zapisać ustawień: " + ex.Message, "FenbeNia", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }      
 
         private void SaveMagInfo()
         {
-            SqlConnection conn = new SqlConnection("Server=" + navireo_server.ToString() + ";Database=" + navireo_base.ToString() + ";User ID=" + navireo_user.ToString() + ";Password=" + navireo_pass.ToString() + ";");
-            // Index 0 is the " -Brak - " placeholder. For it the id "0" is saved and no query
-            // runs.
+            // Index 0 is the " -Brak - " placeholder. For it the id "0" is saved.
             if (ws_mag1.SelectedIndex == 0)
             {
                 SYSTEM.SaveIni("navireo_ws_mag1_magazyn", "0");
             }
             else
             {
-                // The warehouse is found by its displayed name. If names repeat, the first
-                // matching row is used. If nothing matches, Rows[0] throws and the save handler's
-                // catch swallows it.
-                string buffer = ws_mag1.Items[ws_mag1.SelectedIndex].ToString();
-                da = new SqlDataAdapter("select * from sl_Magazyn where mag_Nazwa=@nazwa", conn);
-                da.SelectCommand.Parameters.AddWithValue("@nazwa", buffer);
-                ds = new DataSet();
-                da.Fill(ds, "sl_Magazyn");
-                SYSTEM.SaveIni("navireo_ws_mag1_magazyn", ds.Tables["sl_Magazyn"].Rows[0]["mag_Id"].ToString());
+                // The selected item holds its warehouse's own id, also where names repeat. With
+                // nothing selected, Items[-1] throws and the save handler reports it.
+                SYSTEM.SaveIni("navireo_ws_mag1_magazyn", ((MyComboBoxItem)ws_mag1.Items[ws_mag1.SelectedIndex]).Value.ToString());
             }
             if (ws_mag2.SelectedIndex == 0)
             {
@@ -158,12 +152,7 @@ namespace FenbeNia
             }
             else
             {
-                string buffer = ws_mag2.Items[ws_mag2.SelectedIndex].ToString();
-                da = new SqlDataAdapter("select * from sl_Magazyn where mag_Nazwa=@nazwa", conn);
-                da.SelectCommand.Parameters.AddWithValue("@nazwa", buffer);
-                ds = new DataSet();
-                da.Fill(ds, "sl_Magazyn");
-                SYSTEM.SaveIni("navireo_ws_mag2_magazyn", ds.Tables["sl_Magazyn"].Rows[0]["mag_Id"].ToString());
+                SYSTEM.SaveIni("navireo_ws_mag2_magazyn", ((MyComboBoxItem)ws_mag2.Items[ws_mag2.SelectedIndex]).Value.ToString());
             }           
         }
 
@@ -175,27 +164,24 @@ namespace FenbeNia
         {
             ComboBox ws_mag = ws_mag1;
             TextBox ws_cecha = ws_cecha1;
-            string SYSTEM_save_index = null;
+            string SYSTEM_save_magazyn = null;
             switch (type)
             {
                 case 1:
                     ws_mag = ws_mag1;
                     ws_cecha = ws_cecha1;
-                    SYSTEM_save_index = "navireo_ws_mag1_index";
+                    SYSTEM_save_magazyn = "navireo_ws_mag1_magazyn";
                     break;
                 case 2:
                     ws_mag = ws_mag2;
                     ws_cecha = ws_cecha2;
-                    SYSTEM_save_index = "navireo_ws_mag2_index";
+                    SYSTEM_save_magazyn = "navireo_ws_mag2_magazyn";
                     break;
             }
             try
             {
                 SqlConnection conn = new SqlConnection("Server=" + navireo_server.ToString() + ";Database=" + navireo_base.ToString() + ";User ID=" + navireo_user.ToString() + ";Password=" + navireo_pass.ToString() + ";");
-                // The stored index is only meaningful while this mag_Symbol order stays the same.
-                // If warehouses are added or removed, the same index selects a different
-                // warehouse. For example, saved index 2 picks the second warehouse, because
-                // position 0 is " -Brak - ".
+                // Position 0 is " -Brak - " (id 0), then the warehouses in mag_Symbol order.
                 da=new SqlDataAdapter("select * from sl_Magazyn order by mag_Symbol",conn);
                 ds=new DataSet();
                 da.Fill(ds,"sl_Magazyn");
@@ -211,10 +197,18 @@ namespace FenbeNia
                 }
 				try
 				{
-                    // This raises SelectedIndexChanged and so enables the save button. An index
-                    // out of range throws and is ignored. That leaves SelectedIndex at -1, and
-                    // since -1 is not 0, the attribute box below is enabled.
-                    ws_mag.SelectedIndex = int.Parse(SYSTEM.LoadIni("setup", SYSTEM_save_index).ToString());
+                    // The saved warehouse id selects its own entry, wherever the warehouse now
+                    // stands in the list. This raises SelectedIndexChanged and so enables the save
+                    // button. A missing id leaves SelectedIndex at -1, and since -1 is not 0, the
+                    // attribute box below is enabled.
+                    int zapisany = int.Parse(SYSTEM.LoadIni("setup", SYSTEM_save_magazyn).ToString());
+                    for (int ii = 0; ii < ws_mag.Items.Count; ii++)
+                    {
+                        if (((MyComboBoxItem)ws_mag.Items[ii]).Value == zapisany)
+                        {
+                            ws_mag.SelectedIndex = ii;
+                        }
+                    }
 				}
 				catch
 				{

@@ -57,15 +57,20 @@ namespace FenbeNia.Tests
                 Assert.IsTrue(Find<TextBox>(dialog, "ws_cecha1").Enabled);
                 Find<TextBox>(dialog, "ws_cecha1").Text = "Hurt";
                 Find<ComboBox>(dialog, "ws_mag2").SelectedIndex = 0;
+                Erp.Run("update sl_Magazyn set mag_Nazwa='Hurtownia' where mag_Id=2");
                 Find<Button>(dialog, "zapisz_zmiany_button").PerformClick();
+                Erp.Run("update sl_Magazyn set mag_Nazwa='Magazyn hurtowy' where mag_Id=2");
             }
             Assert.AreEqual("True", SYSTEM.LoadIni("setup", "navireo_move_ws"));
-            Assert.AreEqual("2", SYSTEM.LoadIni("setup", "navireo_ws_mag1_magazyn"), "Magazyn hurtowy");
+            Assert.AreEqual("2", SYSTEM.LoadIni("setup", "navireo_ws_mag1_magazyn"), "Magazyn hurtowy, renamed meanwhile");
             Assert.AreEqual("0", SYSTEM.LoadIni("setup", "navireo_ws_mag2_magazyn"));
+            Erp.Run("insert into sl_Magazyn values(3, 'AAA', 'Magazyn zewnętrzny', 0, '')");
             using (wholesaler_split dialog = new wholesaler_split())
             {
                 dialog.Show();
-                Assert.AreEqual("Magazyn hurtowy", Find<ComboBox>(dialog, "ws_mag1").SelectedItem.ToString());
+                Erp.Run("delete from sl_Magazyn where mag_Id=3");
+                Assert.IsFalse(Find<Button>(dialog, "zapisz_zmiany_button").Enabled, "nothing changed yet");
+                Assert.AreEqual("Magazyn hurtowy", Find<ComboBox>(dialog, "ws_mag1").SelectedItem.ToString(), "a warehouse added before it");
                 Assert.AreEqual("Hurt", Find<TextBox>(dialog, "ws_cecha1").Text);
                 Find<CheckBox>(dialog, "ws_move").Checked = false;
                 Find<Button>(dialog, "zapisz_zmiany_button").PerformClick();
