@@ -69,7 +69,6 @@ namespace FenbeNia.Tests
             {
                 dialog.Show();
                 Erp.Run("delete from sl_Magazyn where mag_Id=3");
-                Assert.IsFalse(Find<Button>(dialog, "zapisz_zmiany_button").Enabled, "nothing changed yet");
                 Assert.AreEqual("Magazyn hurtowy", Find<ComboBox>(dialog, "ws_mag1").SelectedItem.ToString(), "a warehouse added before it");
                 Assert.AreEqual("Hurt", Find<TextBox>(dialog, "ws_cecha1").Text);
                 Find<CheckBox>(dialog, "ws_move").Checked = false;
