@@ -747,7 +747,7 @@ namespace FenbeNia
                         if (export_adt_c_opt)
                         {
                             export_product_c_opt = false;
-                            string result = IDTOWAR2PM(this.itemId); /* filtr : lampy start filtr */
+                            IDTOWAR2PM(this.itemId); /* filtr : lampy start filtr */
                         }
                         bool t_sklepInternet = true;
                         bool tw_zablokowany = false;
@@ -888,7 +888,6 @@ namespace FenbeNia
                     this.itemId_exist = 1;
                 }
             }
-            VERSION va = new VERSION();
             DateTime timeTaken1 = DateTime.Now;
             TimeSpan td = timeTaken1 - timeTaken;//roznica w czasach
             lognow("UPDATE_END");
@@ -1040,7 +1039,7 @@ namespace FenbeNia
                         if (export_adt_c_opt)
                         {
                             export_product_c_opt = false;
-                            string result = IDTOWAR2PM(this.itemId); /* filtr : lampy start filtr */
+                            IDTOWAR2PM(this.itemId); /* filtr : lampy start filtr */
                         }
                         bool t_sklepInternet = true;
                         bool tw_zablokowany = false;
@@ -1149,7 +1148,6 @@ namespace FenbeNia
                     this.itemId_exist = 1;
                 }
             }
-            VERSION va = new VERSION();
             DateTime timeTaken1 = DateTime.Now;
             TimeSpan td = timeTaken1 - timeTaken;//roznica w czasach
             lognow("UPDATE_END");
@@ -1403,7 +1401,6 @@ namespace FenbeNia
                     this.itemId_exist = 1;
                 }
             }
-            VERSION va = new VERSION();
             DateTime timeTaken1 = DateTime.Now;
             TimeSpan td = timeTaken1 - timeTaken;//roznica w czasach
             lognow("UPDATE_END");
@@ -1783,7 +1780,6 @@ namespace FenbeNia
                             if (crc_charakter != nowy_crc_charakter)
                             {
                                 x_text_load = true;
-                                CONVERT haa = new CONVERT();
                                 string a1 = dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString().Replace("charset=windows-1250", "charset=UTF-8");
                                 if (a1.Length > 0)
                                 {
@@ -2844,7 +2840,6 @@ namespace FenbeNia
                             if (crc_charakter != nowy_crc_charakter)
                             {
                                 x_text_load = true;
-                                CONVERT haa = new CONVERT();
                                 string a1 = dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString().Replace("charset=windows-1250", "charset=UTF-8");
                                 if (a1.Length > 0)
                                 {

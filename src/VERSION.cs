@@ -1,6 +1,0 @@
-namespace FenbeNia
-{
-    class VERSION
-    {
-    }
-}
