@@ -424,7 +424,7 @@ namespace FenbeNia
             return (ds.Tables[0].Rows[0][0]).ToString();
         }
 
-        private void CREATE_TRIGGER_KROLIK(String query, String dbase)
+        private void EXECUTE_COMMAND(String query, String dbase)
         {
             SqlConnection scon = new SqlConnection(sql_conn);
             da = new SqlDataAdapter(query, scon);
@@ -437,7 +437,7 @@ namespace FenbeNia
         {
             try
             {
-                CREATE_TRIGGER_KROLIK("DROP TRIGGER ElreLor_twStan_update", "tw_Stan");
+                EXECUTE_COMMAND("DROP TRIGGER ElreLor_twStan_update", "tw_Stan");
             }
             catch
             {
@@ -447,7 +447,7 @@ namespace FenbeNia
             string nazwa_triggera = null;
             try
             {   
-                CREATE_TRIGGER_KROLIK("SELECT name FROM sysobjects WHERE name = 'ElreLor_DokPozycja_Insert' AND type = 'TR'", "sysobjects");
+                EXECUTE_COMMAND("SELECT name FROM sysobjects WHERE name = 'ElreLor_DokPozycja_Insert' AND type = 'TR'", "sysobjects");
                 try
                 {
                     nazwa_triggera = dax().Tables["sysobjects"].Rows[0]["name"].ToString();
@@ -465,14 +465,14 @@ namespace FenbeNia
                     sq2 += "INSERT INTO ElreLor_IDs(itemId,executed) SELECT ob_TowId,0 FROM Inserted";
                     try
                     {
-                        CREATE_TRIGGER_KROLIK(sq2, "dok_Pozycja");
+                        EXECUTE_COMMAND(sq2, "dok_Pozycja");
                     }
                     catch
                     {
 
                     }
                 }
-                CREATE_TRIGGER_KROLIK("SELECT name FROM sysobjects WHERE name = 'ElreLor_tw_Stan_update' AND type = 'TR'", "sysobjects");
+                EXECUTE_COMMAND("SELECT name FROM sysobjects WHERE name = 'ElreLor_tw_Stan_update' AND type = 'TR'", "sysobjects");
                 nazwa_triggera = null;
                 try
                 {
@@ -491,7 +491,7 @@ namespace FenbeNia
                     sq2 += "INSERT INTO ElreLor_IDs(itemId,executed) SELECT st_TowId,0 FROM Inserted WHERE st_TowId>0";
                     try
                     {
-                        CREATE_TRIGGER_KROLIK(sq2, "tw_Stan");
+                        EXECUTE_COMMAND(sq2, "tw_Stan");
                     }
                     catch
                     {
@@ -510,7 +510,7 @@ namespace FenbeNia
             // Each drop on its own, so a trigger already gone does not keep the others.
             try
             {
-                CREATE_TRIGGER_KROLIK("DROP TRIGGER ElreLor_TwTowar_Update", "tw_Towar");
+                EXECUTE_COMMAND("DROP TRIGGER ElreLor_TwTowar_Update", "tw_Towar");
             }
             catch
             {
@@ -518,7 +518,7 @@ namespace FenbeNia
             }
             try
             {
-                CREATE_TRIGGER_KROLIK("DROP TRIGGER ElreLor_tw_Stan_Update", "tw_Stan");
+                EXECUTE_COMMAND("DROP TRIGGER ElreLor_tw_Stan_Update", "tw_Stan");
             }
             catch
             {
@@ -526,7 +526,7 @@ namespace FenbeNia
             }
             try
             {
-                CREATE_TRIGGER_KROLIK("DROP TRIGGER ElreLor_DokPozycja_insert", "Dok_Pozycja");
+                EXECUTE_COMMAND("DROP TRIGGER ElreLor_DokPozycja_insert", "Dok_Pozycja");
             }
             catch
             {
@@ -538,7 +538,7 @@ namespace FenbeNia
         {
             try
             {
-                CREATE_TRIGGER_KROLIK("SELECT name FROM sysobjects WHERE name = 'ElreLor_TwTowar_Update' AND type = 'TR'", "sysobjects");
+                EXECUTE_COMMAND("SELECT name FROM sysobjects WHERE name = 'ElreLor_TwTowar_Update' AND type = 'TR'", "sysobjects");
                 String nazwa_triggera=null;
                 try
                 {
@@ -557,7 +557,7 @@ namespace FenbeNia
                     sq2 += "INSERT INTO ElreLor_IDs(itemId,executed) SELECT tw_Id,0 FROM Inserted ";
                     try
                     {
-                        CREATE_TRIGGER_KROLIK(sq2, "tw__Towar");
+                        EXECUTE_COMMAND(sq2, "tw__Towar");
                     }
                     catch
                     {
@@ -571,15 +571,11 @@ namespace FenbeNia
             }
             try
             {
-                string qsTabela = "CREATE TABLE ElreLor_User(kh_Id INT,inserted INT) ";
-                
-                CREATE_TRIGGER_KROLIK(qsTabela,"ElreLor_User");
+                EXECUTE_COMMAND("CREATE TABLE ElreLor_User(kh_Id INT,inserted INT) ", "ElreLor_User");
 
-                string sttring = "CREATE TABLE ElreLor_IDs(itemId INT,executed INT,query_count INT) ";
-                CREATE_TRIGGER_KROLIK(sttring, "ElreLor_IDs");
+                EXECUTE_COMMAND("CREATE TABLE ElreLor_IDs(itemId INT,executed INT,query_count INT) ", "ElreLor_IDs");
 
-                string sttring2 = "CREATE TABLE ElreLor_control(base VARCHAR(255),col_name VARCHAR(255),id INT,kolejnosc INT) ";
-                CREATE_TRIGGER_KROLIK(sttring2, "ElreLor_control");
+                EXECUTE_COMMAND("CREATE TABLE ElreLor_control(base VARCHAR(255),col_name VARCHAR(255),id INT,kolejnosc INT) ", "ElreLor_control");
 
             }
             catch
@@ -587,8 +583,7 @@ namespace FenbeNia
 
             }
             try{
-                string sttring3 = "CREATE TABLE ElreLor_removed_tran(tran_name VARCHAR(255)) ";
-                CREATE_TRIGGER_KROLIK(sttring3, "ElreLor_removed_tran");
+                EXECUTE_COMMAND("CREATE TABLE ElreLor_removed_tran(tran_name VARCHAR(255)) ", "ElreLor_removed_tran");
             }
             catch
             {
@@ -596,8 +591,7 @@ namespace FenbeNia
             }
             try
             {
-                string sttring4 = "CREATE TABLE ElreLor_Pic(Pic_Id INT,crc VARCHAR(32)) ";
-                CREATE_TRIGGER_KROLIK(sttring4, "ElreLor_Pic");
+                EXECUTE_COMMAND("CREATE TABLE ElreLor_Pic(Pic_Id INT,crc VARCHAR(32)) ", "ElreLor_Pic");
             }
             catch
             {
@@ -605,8 +599,7 @@ namespace FenbeNia
             }
             try
             {
-                string sttring5 = "CREATE TABLE ElreLor_description(itemId INT,crc VARCHAR(32)) ";
-                CREATE_TRIGGER_KROLIK(sttring5, "ElreLor_description");
+                EXECUTE_COMMAND("CREATE TABLE ElreLor_description(itemId INT,crc VARCHAR(32)) ", "ElreLor_description");
             }
             catch
             {
@@ -614,33 +607,31 @@ namespace FenbeNia
             }
             try
             {
-                string sttring6 = "ALTER TABLE ElreLor_IDs ADD Priority int NOT NULL DEFAULT(0)";
-                CREATE_TRIGGER_KROLIK(sttring6, "ElreLor_IDs");
+                EXECUTE_COMMAND("ALTER TABLE ElreLor_IDs ADD Priority int NOT NULL DEFAULT(0)", "ElreLor_IDs");
             }
             catch
             { }
             try
             {
-                string sttring7 = "CREATE INDEX Priority_index ON ElreLor_IDs(Priority)";
-                CREATE_TRIGGER_KROLIK(sttring7, "ElreLor_IDs");
+                EXECUTE_COMMAND("CREATE INDEX Priority_index ON ElreLor_IDs(Priority)", "ElreLor_IDs");
             }
             catch
             { }
             try
             {
-                CREATE_TRIGGER_KROLIK("ALTER TABLE ElreLor_IDs ADD type int NOT NULL DEFAULT(0)", "ElreLor_IDs");
+                EXECUTE_COMMAND("ALTER TABLE ElreLor_IDs ADD type int NOT NULL DEFAULT(0)", "ElreLor_IDs");
             }
             catch
             { }
             try
             {
-                CREATE_TRIGGER_KROLIK("CREATE INDEX Type_index ON ElreLor_IDs(type)", "ElreLor_IDs");
+                EXECUTE_COMMAND("CREATE INDEX Type_index ON ElreLor_IDs(type)", "ElreLor_IDs");
             }
             catch
             { }
             try
             {
-                CREATE_TRIGGER_KROLIK("ALTER TABLE ElreLor_IDs ADD deleted_itemId int NOT NULL DEFAULT(0)", "ElreLor_IDs");
+                EXECUTE_COMMAND("ALTER TABLE ElreLor_IDs ADD deleted_itemId int NOT NULL DEFAULT(0)", "ElreLor_IDs");
             }
             catch
             { }
@@ -648,20 +639,19 @@ namespace FenbeNia
 
         public void RemoveTriggerUpd10()
         {
-            CREATE_TRIGGER_KROLIK("DROP TRIGGER ElreLor_kh_CechaKh_update","kh_CechaKh");
-            CREATE_TRIGGER_KROLIK("DROP TRIGGER ElreLor_kh_CechaKh_delete","kh_CechaKh");
+            EXECUTE_COMMAND("DROP TRIGGER ElreLor_kh_CechaKh_update","kh_CechaKh");
+            EXECUTE_COMMAND("DROP TRIGGER ElreLor_kh_CechaKh_delete","kh_CechaKh");
         }
 
         public void CreateTriggerUpd10()
         {
             try
             {
-                string sq2 = null;
-                sq2 += "CREATE TRIGGER ElreLor_kh_CechaKh_update ";
+                string sq2 = "CREATE TRIGGER ElreLor_kh_CechaKh_update ";
                 sq2 += "ON kh_CechaKh ";
                 sq2 += "FOR INSERT,UPDATE AS ";
                 sq2 += "INSERT INTO ElreLor_IDs(itemId,executed,type) SELECT ck_Id,0,1 FROM Inserted WHERE ck_Id>0 ";
-                CREATE_TRIGGER_KROLIK(sq2, "kh_CechaKh");
+                EXECUTE_COMMAND(sq2, "kh_CechaKh");
             }
             catch
             {
@@ -669,12 +659,11 @@ namespace FenbeNia
             }
             try
             {
-                string sq3 = null;
-                sq3 += "CREATE TRIGGER ElreLor_kh_CechaKh_delete ";
+                string sq3 = "CREATE TRIGGER ElreLor_kh_CechaKh_delete ";
                 sq3 += "ON kh_CechaKh ";
                 sq3 += "FOR DELETE AS ";
                 sq3 += "INSERT INTO ElreLor_IDs(itemId,executed,type,deleted_itemId) SELECT ck_IdCecha,0,1,ck_IdKhnt FROM Deleted WHERE ck_IdCecha>0 ";
-                CREATE_TRIGGER_KROLIK(sq3, "kh_CechaKh");
+                EXECUTE_COMMAND(sq3, "kh_CechaKh");
             }
             catch
             {
@@ -685,13 +674,13 @@ namespace FenbeNia
         {
             try
             {
-                CREATE_TRIGGER_KROLIK("CREATE TABLE ElreLor_DocChange(itemId INT,type INT,LastUpdate INT NOT NULL DEFAULT(0))", "ElreLor_DocChange");
+                EXECUTE_COMMAND("CREATE TABLE ElreLor_DocChange(itemId INT,type INT,LastUpdate INT NOT NULL DEFAULT(0))", "ElreLor_DocChange");
             }
             catch
             { }
             try
             {
-                CREATE_TRIGGER_KROLIK("SELECT name FROM sysobjects WHERE name = 'ElreLor_khKontrahent_update' AND type = 'TR'", "sysobjects");
+                EXECUTE_COMMAND("SELECT name FROM sysobjects WHERE name = 'ElreLor_khKontrahent_update' AND type = 'TR'", "sysobjects");
                 String nazwa_triggera = null;
                 try
                 {
@@ -710,7 +699,7 @@ namespace FenbeNia
                     sq6 += "INSERT INTO ElreLor_DocChange(itemId,type) SELECT kh_Id,2 FROM inserted WHERE kh_Id>0 ";
                     try
                     {
-                        CREATE_TRIGGER_KROLIK(sq6, "kh__Kontrahent");
+                        EXECUTE_COMMAND(sq6, "kh__Kontrahent");
                     }
                     catch
                     {
@@ -724,7 +713,7 @@ namespace FenbeNia
 
         public void RemoveTriggerUpdUserData()
         {
-            CREATE_TRIGGER_KROLIK("DROP TRIGGER ElreLor_khKontrahent_update", "kh__Kontrahent");
+            EXECUTE_COMMAND("DROP TRIGGER ElreLor_khKontrahent_update", "kh__Kontrahent");
         }
 
     }
