@@ -65,20 +65,20 @@ namespace FenbeNia
             UTF8Encoding encoding = new UTF8Encoding();
             try
             {
-                FileStream inStream4 = File.Open("_log/_ftp_" + dni.ToString() + ".log", FileMode.Open);
-                StreamReader vstup4 = new StreamReader(inStream4);
-                data_logu_old = vstup4.ReadToEnd();
-                vstup4.Close();
+                FileStream inStream = File.Open("_log/_ftp_" + dni + ".log", FileMode.Open);
+                StreamReader reader = new StreamReader(inStream);
+                data_logu_old = reader.ReadToEnd();
+                reader.Close();
             }
             catch { }
 
             string message = dat + " " + logtext;
 
-            byte[] data = encoding.GetBytes(message.ToString() + "\n" + data_logu_old);
-            FileStream outStream4 = new FileStream("_log/_ftp_" + dni.ToString() + ".log", FileMode.Create, FileAccess.Write);
-            outStream4.Write(data, 0, data.Length);
-            outStream4.Flush();
-            outStream4.Close();
+            byte[] data = encoding.GetBytes(message + "\n" + data_logu_old);
+            FileStream outStream = new FileStream("_log/_ftp_" + dni + ".log", FileMode.Create, FileAccess.Write);
+            outStream.Write(data, 0, data.Length);
+            outStream.Flush();
+            outStream.Close();
         }
 
         /// <summary>
@@ -90,11 +90,11 @@ namespace FenbeNia
             string data_logu_old = null;
             try
             {
-                FileStream inStream4 = new FileStream("_error_log/_errorlog.log", FileMode.Open, FileAccess.Read);
-                StreamReader vstup4 = new StreamReader(inStream4);
-                data_logu_old = vstup4.ReadToEnd();
-                vstup4.Close();
-                inStream4.Close();
+                FileStream inStream = new FileStream("_error_log/_errorlog.log", FileMode.Open, FileAccess.Read);
+                StreamReader reader = new StreamReader(inStream);
+                data_logu_old = reader.ReadToEnd();
+                reader.Close();
+                inStream.Close();
                 clear_log();
             }
             catch { }
@@ -151,9 +151,9 @@ namespace FenbeNia
         {
             try
             {
-                var fsd = new FileInfo("_log/_last.log");
-                var dd = fsd.CreateText();
-                dd.Close();
+                var file = new FileInfo("_log/_last.log");
+                var writer = file.CreateText();
+                writer.Close();
             }
             catch { }
 
@@ -163,9 +163,9 @@ namespace FenbeNia
         { 
          try
             {
-                var fs = new FileInfo("_error_log/_errorlog.log");
-                var d = fs.CreateText();
-                d.Close();
+                var file = new FileInfo("_error_log/_errorlog.log");
+                var writer = file.CreateText();
+                writer.Close();
             }
             catch { }
         
@@ -178,7 +178,7 @@ namespace FenbeNia
         /// </summary>
         int create_folder()
         {
-            int _tmp_create_log_fldr_status = 0; //0 ok; 1 error
+            int status = 0; //0 ok; 1 error
 
             if (!Directory.Exists("_error_log"))
             {
@@ -187,10 +187,10 @@ namespace FenbeNia
                     Directory.CreateDirectory("_error_log");
                     System.IO.File.CreateText("_error_log/_errorlog.log").Close();
                 }
-                catch { _tmp_create_log_fldr_status = 1; }
+                catch { status = 1; }
             }
 
-            return _tmp_create_log_fldr_status;
+            return status;
         }
 
         /// <summary>
@@ -213,18 +213,18 @@ namespace FenbeNia
                 }
 
                 UTF8Encoding encoding = new UTF8Encoding();
-                FileStream inStream4 = File.Open("_log/_trace_log.log", FileMode.Open);
-                StreamReader vstup4 = new StreamReader(inStream4);
-                data_logu_old = vstup4.ReadToEnd();
-                vstup4.Close();
+                FileStream inStream = File.Open("_log/_trace_log.log", FileMode.Open);
+                StreamReader reader = new StreamReader(inStream);
+                data_logu_old = reader.ReadToEnd();
+                reader.Close();
 
                 string message = dat + " " + logtext;
 
-                byte[] data = encoding.GetBytes(message.ToString() + "\n" + data_logu_old);
-                FileStream outStream4 = new FileStream("_log/_trace_log.log", FileMode.Create, FileAccess.Write);
-                outStream4.Write(data, 0, data.Length);
-                outStream4.Flush();
-                outStream4.Close();
+                byte[] data = encoding.GetBytes(message + "\n" + data_logu_old);
+                FileStream outStream = new FileStream("_log/_trace_log.log", FileMode.Create, FileAccess.Write);
+                outStream.Write(data, 0, data.Length);
+                outStream.Flush();
+                outStream.Close();
             }
             catch { }
         }
@@ -248,18 +248,18 @@ namespace FenbeNia
                     }
 
                     UTF8Encoding encoding = new UTF8Encoding();
-                    FileStream inStream4 = File.Open("_log/_log.log", FileMode.Open);
-                    StreamReader vstup4 = new StreamReader(inStream4);
-                    data_logu_old = vstup4.ReadToEnd();
-                    vstup4.Close();
+                    FileStream inStream = File.Open("_log/_log.log", FileMode.Open);
+                    StreamReader reader = new StreamReader(inStream);
+                    data_logu_old = reader.ReadToEnd();
+                    reader.Close();
 
                     string message = dat + " " + logtext;
 
-                    byte[] data = encoding.GetBytes(message.ToString() + "\n" + data_logu_old);
-                    FileStream outStream4 = new FileStream("_log/_log.log", FileMode.Create, FileAccess.Write);
-                    outStream4.Write(data, 0, data.Length);
-                    outStream4.Flush();
-                    outStream4.Close();
+                    byte[] data = encoding.GetBytes(message + "\n" + data_logu_old);
+                    FileStream outStream = new FileStream("_log/_log.log", FileMode.Create, FileAccess.Write);
+                    outStream.Write(data, 0, data.Length);
+                    outStream.Flush();
+                    outStream.Close();
                 }
                 catch { }
             }
@@ -271,11 +271,10 @@ namespace FenbeNia
         /// </summary>
         public string read(string file)
         {
-            ASCIIEncoding encoding = new ASCIIEncoding();
-            FileStream inStream4 = File.Open(file, FileMode.Open);
-            StreamReader vstup4 = new StreamReader(inStream4);
-            string data_logu_old = vstup4.ReadToEnd();
-            vstup4.Close();
+            FileStream inStream = File.Open(file, FileMode.Open);
+            StreamReader reader = new StreamReader(inStream);
+            string data_logu_old = reader.ReadToEnd();
+            reader.Close();
 
             return data_logu_old;
         }
@@ -303,11 +302,11 @@ namespace FenbeNia
                 }
                 UTF8Encoding encoding = new UTF8Encoding();
 
-                byte[] dataff = encoding.GetBytes(data);
-                FileStream outStream4 = new FileStream(file, FileMode.Create, FileAccess.Write);
-                outStream4.Write(dataff, 0, dataff.Length);
-                outStream4.Flush();
-                outStream4.Close();
+                byte[] bytes = encoding.GetBytes(data);
+                FileStream outStream = new FileStream(file, FileMode.Create, FileAccess.Write);
+                outStream.Write(bytes, 0, bytes.Length);
+                outStream.Flush();
+                outStream.Close();
             }
             catch { }
         }

@@ -15,11 +15,11 @@ namespace FenbeNia
         public string open(string file) 
         {
 
-            FileStream ab = File.Open("_log/"+file, FileMode.Open);
-            StreamReader bo = new StreamReader(ab);
-            string cc = bo.ReadToEnd();
-            ab.Close();
-            return cc;
+            FileStream stream = File.Open("_log/"+file, FileMode.Open);
+            StreamReader reader = new StreamReader(stream);
+            string text = reader.ReadToEnd();
+            stream.Close();
+            return text;
         
         }
 
@@ -38,10 +38,10 @@ namespace FenbeNia
 
             try
             {
-                FileInfo ad = new FileInfo("_log/_" + asc + "_log.log");
-                StreamWriter bf = ad.CreateText();
-                bf.WriteLine(outx);
-                bf.Close();
+                FileInfo file = new FileInfo("_log/_" + asc + "_log.log");
+                StreamWriter writer = file.CreateText();
+                writer.WriteLine(outx);
+                writer.Close();
             }
             catch { }
         }
