@@ -9,16 +9,16 @@ namespace FenbeNia
     /// </summary>
     public class USER
     {
-        private void log(string ta){
+        private void log(string text){
             LOG logger = new LOG();
-            logger.save_log(ta);
+            logger.save_log(text);
         }
         private DBASE dbase = new DBASE();
-        private bool exp_user_opt1 = Boolean.Parse(false.ToString());
-        private bool exp_user_opt2 = Boolean.Parse(false.ToString());
-        private bool exp_user_opt3 = Boolean.Parse(false.ToString());
-        private bool exp_user_opt4 = Boolean.Parse(true.ToString());
-        private bool exp_user_opt5 = Boolean.Parse(true.ToString());
+        private bool exp_user_opt1 = false;
+        private bool exp_user_opt2 = false;
+        private bool exp_user_opt3 = false;
+        private bool exp_user_opt4 = true;
+        private bool exp_user_opt5 = true;
         private string exp_user_opt5_text = null;
         private string exp_user_opt5_text_id = null;
          
@@ -27,21 +27,21 @@ namespace FenbeNia
             MAIN_DATA md = new MAIN_DATA();
             // No try around options 1 to 3, so an unreadable value throws out of the constructor;
             // options 4 and 5 keep their defaults (true) when loading fails.
-            exp_user_opt1 = Boolean.Parse(md.load_inistring("setup", "exp_user_opt1").ToString());
-            exp_user_opt2 = Boolean.Parse(md.load_inistring("setup", "exp_user_opt2").ToString());
-            exp_user_opt3 = Boolean.Parse(md.load_inistring("setup", "exp_user_opt3").ToString());
+            exp_user_opt1 = Boolean.Parse(md.load_inistring("setup", "exp_user_opt1"));
+            exp_user_opt2 = Boolean.Parse(md.load_inistring("setup", "exp_user_opt2"));
+            exp_user_opt3 = Boolean.Parse(md.load_inistring("setup", "exp_user_opt3"));
             try
             {
-                exp_user_opt4 = Boolean.Parse(md.load_inistring("setup", "exp_user_opt4").ToString());
+                exp_user_opt4 = Boolean.Parse(md.load_inistring("setup", "exp_user_opt4"));
             }
-            catch (Exception dsgv) { }
+            catch { }
             try
             {
-                exp_user_opt5 = Boolean.Parse(md.load_inistring("setup", "exp_user_opt5").ToString());
+                exp_user_opt5 = Boolean.Parse(md.load_inistring("setup", "exp_user_opt5"));
                 // If any of these three reads fails, the texts stay null and Export later falls
                 // into its own catch when option 5 is on.
-                exp_user_opt5_text = md.load_inistring("setup", "exp_user_opt5_text").ToString();
-                exp_user_opt5_text_id = md.load_inistring("setup", "exp_user_opt5_text_id").ToString();
+                exp_user_opt5_text = md.load_inistring("setup", "exp_user_opt5_text");
+                exp_user_opt5_text_id = md.load_inistring("setup", "exp_user_opt5_text_id");
             }
             catch { }
 		}
@@ -80,7 +80,7 @@ namespace FenbeNia
                          // Each id is parsed as int before being joined, so "3, 7" becomes
                          // "IN(3,7)"; a non-numeric id throws and the catch below compares it as a
                          // single quoted value instead.
-                         string[] cechy_id = exp_user_opt5_text_id.ToString().Split(',');
+                         string[] cechy_id = exp_user_opt5_text_id.Split(',');
                          string cechy_id_q = null;
                          foreach (var cechaid in cechy_id)
                          {
@@ -92,7 +92,7 @@ namespace FenbeNia
                      catch
                      {
                          // Quotes are doubled so the value stays one SQL string literal.
-                         query_exp += " and ck_IdCecha='"+exp_user_opt5_text_id.ToString().Replace("'", "''")+"'";
+                         query_exp += " and ck_IdCecha='"+exp_user_opt5_text_id.Replace("'", "''")+"'";
                      }
                      query = "select ElreLor_user.kh_Id,kh__Kontrahent.kh_Id,kh_EMail as email,";
                      query += "adr_Nazwa as nazwa,adr_NazwaPelna as nazwa_pelna,adr_Telefon as telefon,";
@@ -213,37 +213,37 @@ namespace FenbeNia
                          dbase.EXECUTE_SELECT("select woj_Nazwa from sl_Wojewodztwo where woj_Id='" + wojewodztwo.Replace("'", "''") + "'", "sl_Wojewodztwo");
                          wojewodztwo = dbase.dax().Tables["sl_Wojewodztwo"].Rows[0][0].ToString();
                      }
-                     catch (Exception dgf) { wojewodztwo = "zachodniopomorskie"; }
+                     catch { wojewodztwo = "zachodniopomorskie"; }
 
                      // Values are concatenated without escaping; the e-mail is sent twice, in tags
                      // b and m.
                      string export_data = "<a>" + kh_id + "</a><b>" + kh_mail + "</b><c>" + nazwa_klienta + "</c><d>" + nip_firmy + "</d><e>" + telefon + "</e><f>" + fax + "</f>";
                      export_data += "<g>" + ulica + "</g><h>" + nr_domu + "</h><i>" + nr_lokalu + "</i><j>" + kod_pocztowy + "</j><k>" + miasto + "</k>";
                      export_data += "<l>" + wojewodztwo + "</l><m>" + kh_mail + "</m><n>" + pole_f + "</n><o>" + nazwa_firma_klienta + "</o>";
-                     export_data += "<imie>" + imie_ + "</imie><nazwisko>" + nazwisko_ + "</nazwisko><cecha>" + cecha.ToString() + "</cecha>";
+                     export_data += "<imie>" + imie_ + "</imie><nazwisko>" + nazwisko_ + "</nazwisko><cecha>" + cecha + "</cecha>";
                      export_data += "<price_level>" + cena + "</price_level>";
                      log("export data" + export_data);
 
                      SEND request = new SEND();
                      request.SEND_AND_LOAD("INSERT_USER", export_data);
 
-                     MainForm.TheMainForm.show_baloon("user_upd", nazwa_klienta.ToString()); 
-                     log("Exportowanie uzytkownika:" + kh_id.ToString());
+                     MainForm.TheMainForm.show_baloon("user_upd", nazwa_klienta); 
+                     log("Exportowanie uzytkownika:" + kh_id);
 
                      if (request.Response() == "OK")
                      {
-                         log("Exportowanie uzytkownika - zakonczono powodzeniem:" + kh_id.ToString());
+                         log("Exportowanie uzytkownika - zakonczono powodzeniem:" + kh_id);
                          // The customer is recorded in both outcomes, with inserted 0 on failure,
                          // so a rejected customer is not retried by later calls.
-                         dbase.insert("ElreLor_user", "kh_Id,inserted", "'" + kh_id.ToString() + "','1'");
+                         dbase.insert("ElreLor_user", "kh_Id,inserted", "'" + kh_id + "','1'");
                      }
                      else
                      {
                          log("Exportowanie uzytkownika - nie wstawiono:" + request.Response().ToString());
-                         dbase.insert("ElreLor_user", "kh_Id,inserted", "'" + kh_id.ToString() + "','0'");
+                         dbase.insert("ElreLor_user", "kh_Id,inserted", "'" + kh_id + "','0'");
                      }
                  }
-            }catch(Exception fvgfdvs){}
+            }catch{}
         }
 	}
 }
