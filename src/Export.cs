@@ -38,7 +38,7 @@ namespace FenbeNia
             string output = null;
             try
             {
-                output = dbase.SO("fp_Termin", "sl_FormaPlatnosci", "fp_Id='" + data + "'").ToString();
+                output = dbase.SO("fp_Termin", "sl_FormaPlatnosci", "fp_Id='" + data + "'");
             }
             catch (Exception e)
             {
@@ -117,7 +117,7 @@ namespace FenbeNia
                 {
                     try
                     {
-                        get = dbase.SOA("kh_Id,rt_Procent", "kh__Kontrahent inner join sl_Rabat on kh__Kontrahent.kh_IdRabat = sl_Rabat.rt_id", "kh_Id=" + id.ToString());
+                        get = dbase.SOA("kh_Id,rt_Procent", "kh__Kontrahent inner join sl_Rabat on kh__Kontrahent.kh_IdRabat = sl_Rabat.rt_id", "kh_Id=" + id);
 
                         // percent stays null if the customer has no discount row, and the percent
                         // element is then left out.
@@ -137,7 +137,7 @@ namespace FenbeNia
                     {
                         // If this select fails, the reads below use whatever the previous query
                         // left, or they throw into the outer catch.
-                        dbase.SA("kh__Kontrahent", "kh_Id=" + id.ToString());
+                        dbase.SA("kh__Kontrahent", "kh_Id=" + id);
                     }
                     catch
                     { }
@@ -159,7 +159,7 @@ namespace FenbeNia
 
                     if (send.getResponse == "OK")
                     {
-                        dbase.delete("ElreLor_DocChange", "itemId='" + id.ToString() + "' and type='2'");
+                        dbase.delete("ElreLor_DocChange", "itemId='" + id + "' and type='2'");
                         MainForm.TheMainForm.show_baloon("Zaktualizowano dane kontrahenta", "Zaktualizowano dane\no kontrahencie");
                     }
                 }
@@ -252,7 +252,7 @@ namespace FenbeNia
                             // After a successful InsertDoc the entry stays in the queue but
                             // becomes type 1, so later calls track its payments. If the response
                             // is not OK the entry stays type 0 and is sent again on the next call.
-                            dbase.update("ElreLor_DocChange", "type='1'", "itemId='" + id.ToString() + "'");
+                            dbase.update("ElreLor_DocChange", "type='1'", "itemId='" + id + "'");
                             MainForm.TheMainForm.show_baloon("Wysłano dokument", "Wysłano dokument\ndo sklepu - " + number);
                         }
                     }
@@ -260,7 +260,7 @@ namespace FenbeNia
                     {
                         // The document id has no joined row (no document, or no matching payer),
                         // so the entry can never be sent and is dropped.
-                        dbase.delete("ElreLor_DocChange", "itemId='" + id.ToString() + "'");
+                        dbase.delete("ElreLor_DocChange", "itemId='" + id + "'");
                     }
 
                     // Returns whether or not the send succeeded, so no payment check runs on a
@@ -289,7 +289,7 @@ namespace FenbeNia
                 int isDept = 0;
                 trace = "";
                 string payment_date = null;
-                int waiting_time = (int)(unix_time - 3600);
+                int waiting_time = unix_time - 3600;
                 decimal doc_finances = 0;
                 int numrec = 0;
 
@@ -315,7 +315,7 @@ namespace FenbeNia
                         string nzf_Id = dbase.dax().Tables["nz__Finanse"].Rows[0]["nzf_Id"].ToString();
                         string nzf_NumerPelny = dbase.dax().Tables["nz__Finanse"].Rows[0]["nzf_NumerPelny"].ToString();
                         payment_date = dbase.dax().Tables["nz__Finanse"].Rows[0]["nzf_Data"].ToString();
-                        decimal nzf_WartoscPierwotna = Decimal.Parse(dbase.dax().Tables["nz__Finanse"].Rows[0]["nzf_WartoscPierwotna"].ToString().ToString());
+                        decimal nzf_WartoscPierwotna = Decimal.Parse(dbase.dax().Tables["nz__Finanse"].Rows[0]["nzf_WartoscPierwotna"].ToString());
 
                         // With exactly one row, the amount paid is the sum of its nz_FinanseSplata
                         // repayments. With more rows, only rows of type 19 and 17 add their
@@ -360,7 +360,7 @@ namespace FenbeNia
 
                                     if (nzf_Typ != "")
                                     {
-                                        switch (int.Parse(nzf_Typ.ToString()))
+                                        switch (int.Parse(nzf_Typ))
                                         {
                                             case 19:
                                                 doc_finances = doc_finances + Decimal.Parse(dbase.dax().Tables["nz__Finanse"].Rows[i]["nzf_SplataWaluta"].ToString());
@@ -392,12 +392,12 @@ namespace FenbeNia
                             // 400.00 paid gives 600.00. The entry is removed once the paid sum
                             // reaches the original.
                             trace += "<nzf_Wartosc>" + (nzf_WartoscPierwotna - doc_finances).ToString() + "</nzf_Wartosc>";
-                            trace += "<nzf_Data>" + payment_date.ToString() + "</nzf_Data>";
+                            trace += "<nzf_Data>" + payment_date + "</nzf_Data>";
                             trace += "<external_doc_id>" + id + "</external_doc_id>";
                             trace += "<doc_pay_status>" + isDept.ToString() + "</doc_pay_status>";
                             send.SEND_AND_LOAD("UpdateDoc", trace);
                             
-                            log.saveTraceLog("export_doc_simple - response : " + send.getResponse.ToString());
+                            log.saveTraceLog("export_doc_simple - response : " + send.getResponse);
                             if (send.getResponse == "OK")
                             {
                                 if (id != "")
@@ -410,7 +410,7 @@ namespace FenbeNia
 
                                 if (nzf_WartoscPierwotna <= doc_finances)
                                 {
-                                    dbase.delete("ElreLor_DocChange", "itemId='" + id.ToString() + "' and type='1'");
+                                    dbase.delete("ElreLor_DocChange", "itemId='" + id + "' and type='1'");
                                 }
                             }
                             else
