@@ -41,7 +41,7 @@ namespace FenbeNia
         string id_grupy_glownej = null;
         int itemId_avl = 0;
         int itemId = 0;
-        int ikwt = 0;
+        int column_kind = 0;
         /* indywidualne zdjęcia */
         int liczba_zdjec = 0;
         int update_towar_error = 0;
@@ -237,7 +237,7 @@ namespace FenbeNia
             /* zaawansowana aktualizacja   */
             UPDATE_TOWAR.ALL_MAG_AKT_STRING = null;
             // Counts warehouses marked True in the magazyny section of the current database; their
-            // ids form an OR list used by tbwu cases 3 and 11.
+            // ids form an OR list used by query_fragment cases 3 and 11.
             int ff = 0;
             try
             {
@@ -450,30 +450,30 @@ namespace FenbeNia
         }
         /// <summary>
         /// Returns the SQL fragment placed between the table name and the id condition of
-        /// upload_rekord; the number must match the column list of IKWT with the same number.
+        /// upload_rekord; each kind must match the column list that column_name gives for it.
         /// </summary>
-        private string tbwu(int swith)
+        private string query_fragment(int kind)
         {
-            string Q5YFS = null;
+            string step1_condition = null;
             if (INI_STEP1 == 1)
             {
-                Q5YFS = "";
+                step1_condition = "";
             }
             else
             {
-                Q5YFS = "";
+                step1_condition = "";
             }
-            string Q10YFS = null;
-            switch (swith)
+            string fragment = null;
+            switch (kind)
             {
                 case 0:
-                    Q10YFS = " where tw_Id";                    
+                    fragment = " where tw_Id";                    
                     break;
                 case 1:
-                    Q10YFS = " where grt_Id>1";
+                    fragment = " where grt_Id>1";
                     break;
                 case 2:
-                    Q10YFS = " inner join tw__Towar on tw_Cena.tc_IdTowar=tw__Towar.tw_Id";
+                    fragment = " inner join tw__Towar on tw_Cena.tc_IdTowar=tw__Towar.tw_Id";
                     break;
                 case 3:
                     {
@@ -481,101 +481,101 @@ namespace FenbeNia
                         {
                             // With warehouse switching the warehouse is chosen per item from its
                             // features.
-                            Q10YFS = " inner join tw__Towar on tw_Stan.st_TowId=tw__Towar.tw_Id where tw_Stan.st_MagId='" + this.ItemId2Mag() + "' " + Q5YFS;
+                            fragment = " inner join tw__Towar on tw_Stan.st_TowId=tw__Towar.tw_Id where tw_Stan.st_MagId='" + this.ItemId2Mag() + "' " + step1_condition;
                         }
                         else
                         {
                             if (UPDATE_TOWAR.ALL_MAG_AKT == false)
                             {
-                                Q10YFS = " inner join tw__Towar on tw_Stan.st_TowId=tw__Towar.tw_Id where tw_Stan.st_MagId='" + WM + "' " + Q5YFS;
+                                fragment = " inner join tw__Towar on tw_Stan.st_TowId=tw__Towar.tw_Id where tw_Stan.st_MagId='" + WM + "' " + step1_condition;
                             }
                             else
                             {
-                                Q10YFS = " inner join tw__Towar on tw_Stan.st_TowId=tw__Towar.tw_Id where (" + UPDATE_TOWAR.ALL_MAG_AKT_STRING + ") " + Q5YFS;
+                                fragment = " inner join tw__Towar on tw_Stan.st_TowId=tw__Towar.tw_Id where (" + UPDATE_TOWAR.ALL_MAG_AKT_STRING + ") " + step1_condition;
                             }
                         }
                     }
                     break;
                 case 4:
-                    Q10YFS = "";
+                    fragment = "";
                     break;
                 case 5:
-                    Q10YFS = " inner join tw__Towar on tw_ZdjecieTw.zd_IdTowar=tw__Towar.tw_Id";
+                    fragment = " inner join tw__Towar on tw_ZdjecieTw.zd_IdTowar=tw__Towar.tw_Id";
                     break;
                 case 6:
-                    Q10YFS = "";
+                    fragment = "";
                     break;
                 case 7:
-                    Q10YFS = " INNER JOIN adr__Ewid ON adr_IdObiektu=kh_Id where adr__Ewid.adr_TypAdresu='1'";
+                    fragment = " INNER JOIN adr__Ewid ON adr_IdObiektu=kh_Id where adr__Ewid.adr_TypAdresu='1'";
                     break;
                 case 8:
-                    Q10YFS = "";
+                    fragment = "";
                     break;
                 case 9:
-                    Q10YFS = " inner join tw__towar on  tw__Towar.tw_IdGrupa=sl_GrupaTw.grt_Id";
+                    fragment = " inner join tw__towar on  tw__Towar.tw_IdGrupa=sl_GrupaTw.grt_Id";
                     break;
                 case 10:
-                    Q10YFS = " where tw_Id";
+                    fragment = " where tw_Id";
                     break;
                 case 11:
-                    Q10YFS = " inner join tw__Towar on tw_Stan.st_TowId=tw__Towar.tw_Id where (" + UPDATE_TOWAR.ALL_MAG_AKT_STRING + ") " + Q5YFS;
+                    fragment = " inner join tw__Towar on tw_Stan.st_TowId=tw__Towar.tw_Id where (" + UPDATE_TOWAR.ALL_MAG_AKT_STRING + ") " + step1_condition;
                     break;
             }
-            return Q10YFS;
+            return fragment;
         }        
         /// <summary>
-        /// Column lists per data kind; wn == 1 returns the list length, otherwise the name at
-        /// position wh. The order of names sets the order of tags sent.
+        /// Column lists per data kind; count_only == 1 returns the list length, otherwise the name
+        /// at the position. The order of names sets the order of tags sent.
         /// </summary>
-        private string IKWT(int control, int wh, int wn)
+        private string column_name(int kind, int position, int count_only)
         {
-            switch (control)
+            switch (kind)
             {
                 case 0:
-                    string[] I1YFS = new string[] { "tw_Id","tw_zablokowany","tw_symbol","tw_nazwa","tw_opis","tw_PKWiU","tw_SWW","tw_IdGrupa","tw_SklepInternet","tw_IdVatSp","tw_Masa","tw_IdProducenta","tw_Pole1","tw_Pole2","tw_Pole3","tw_Pole4","tw_Pole5","tw_Pole6","tw_Pole7","tw_Pole8","tw_DostSymbol","tw_JednMiary","tw_IdOpakowanie","tw_IdKrajuPochodzenia","tw_CzasDostawy","tw_PodstKodKresk","tw_Rodzaj"};
-                    if (wn == 1) { return I1YFS.Length.ToString(); }
-                    return I1YFS[wh];
+                    string[] towar_columns = new string[] { "tw_Id","tw_zablokowany","tw_symbol","tw_nazwa","tw_opis","tw_PKWiU","tw_SWW","tw_IdGrupa","tw_SklepInternet","tw_IdVatSp","tw_Masa","tw_IdProducenta","tw_Pole1","tw_Pole2","tw_Pole3","tw_Pole4","tw_Pole5","tw_Pole6","tw_Pole7","tw_Pole8","tw_DostSymbol","tw_JednMiary","tw_IdOpakowanie","tw_IdKrajuPochodzenia","tw_CzasDostawy","tw_PodstKodKresk","tw_Rodzaj"};
+                    if (count_only == 1) { return towar_columns.Length.ToString(); }
+                    return towar_columns[position];
                 case 1:
-                    string[] I2YFS = new string[] { "grt_Id","grt_Nazwa"};
-                    if (wn == 1) { return I2YFS.Length.ToString(); }
-                    return I2YFS[wh];
+                    string[] grupa_columns = new string[] { "grt_Id","grt_Nazwa"};
+                    if (count_only == 1) { return grupa_columns.Length.ToString(); }
+                    return grupa_columns[position];
                 case 2:
-                    string[] I3YFS = new string[] { "tc_IdTowar","tc_CenaNetto1","tc_CenaBrutto1","tc_CenaNetto2","tc_CenaBrutto2","tc_CenaNetto3","tc_CenaBrutto3","tc_CenaNetto4","tc_CenaBrutto4","tc_CenaNetto5","tc_CenaBrutto5","tc_CenaNetto6","tc_CenaBrutto6","tc_CenaNetto7","tc_CenaBrutto7","tc_CenaNetto8","tc_CenaBrutto8","tc_CenaNetto9","tc_CenaBrutto9","tc_CenaNetto10",
+                    string[] cena_columns = new string[] { "tc_IdTowar","tc_CenaNetto1","tc_CenaBrutto1","tc_CenaNetto2","tc_CenaBrutto2","tc_CenaNetto3","tc_CenaBrutto3","tc_CenaNetto4","tc_CenaBrutto4","tc_CenaNetto5","tc_CenaBrutto5","tc_CenaNetto6","tc_CenaBrutto6","tc_CenaNetto7","tc_CenaBrutto7","tc_CenaNetto8","tc_CenaBrutto8","tc_CenaNetto9","tc_CenaBrutto9","tc_CenaNetto10",
 "tc_CenaBrutto10","tc_WalutaId"};
-                    if (wn == 1) { return I3YFS.Length.ToString(); }
-                    return I3YFS[wh];
+                    if (count_only == 1) { return cena_columns.Length.ToString(); }
+                    return cena_columns[position];
                 case 3:
-                    string[] I4YFS = new string[] { "st_TowId","st_Stan"};
-                    if (wn == 1) { return I4YFS.Length.ToString(); }
-                    return I4YFS[wh];
+                    string[] stan_columns = new string[] { "st_TowId","st_Stan"};
+                    if (count_only == 1) { return stan_columns.Length.ToString(); }
+                    return stan_columns[position];
                 case 4:
-                    string[] I5YFS = new string[] { "vat_Id","vat_Stawka"};
-                    if (wn == 1) { return I5YFS.Length.ToString(); }
-                    return I5YFS[wh];
+                    string[] vat_columns = new string[] { "vat_Id","vat_Stawka"};
+                    if (count_only == 1) { return vat_columns.Length.ToString(); }
+                    return vat_columns[position];
                 case 5:
-                    string[] I6YFS = new string[] { "zd_Id","zd_IdTowar" };
-                    if (wn == 1) { return I6YFS.Length.ToString(); }
-                    return I6YFS[wh];
+                    string[] zdjecie_columns = new string[] { "zd_Id","zd_IdTowar" };
+                    if (count_only == 1) { return zdjecie_columns.Length.ToString(); }
+                    return zdjecie_columns[position];
                 case 6:
-                    string[] I7YFS = new string[] { "ctw_Id","ctw_Nazwa" };
-                    if (wn == 1) { return I7YFS.Length.ToString(); }
-                    return I7YFS[wh];
+                    string[] cecha_columns = new string[] { "ctw_Id","ctw_Nazwa" };
+                    if (count_only == 1) { return cecha_columns.Length.ToString(); }
+                    return cecha_columns[position];
                 case 7:
-                    string[] I8YFS = new string[] { "kh_Id","kh_Symbol","kh_Rodzaj","kh_REGON","kh_EMail","kh_IdGrupa","adr_TypAdresu","adr_Nazwa","adr_NazwaPelna","adr_Telefon","adr_Faks","adr_Ulica","adr_NrDomu","adr_NrLokalu","adr_Adres","adr_Kod","adr_Miejscowosc","adr_IdWojewodztwo","adr_IdPanstwo","adr_NIP"};
-                    if (wn == 1) { return I8YFS.Length.ToString(); }
-                    return I8YFS[wh];
+                    string[] kontrahent_columns = new string[] { "kh_Id","kh_Symbol","kh_Rodzaj","kh_REGON","kh_EMail","kh_IdGrupa","adr_TypAdresu","adr_Nazwa","adr_NazwaPelna","adr_Telefon","adr_Faks","adr_Ulica","adr_NrDomu","adr_NrLokalu","adr_Adres","adr_Kod","adr_Miejscowosc","adr_IdWojewodztwo","adr_IdPanstwo","adr_NIP"};
+                    if (count_only == 1) { return kontrahent_columns.Length.ToString(); }
+                    return kontrahent_columns[position];
                 case 8:
-                    string[] I9YFS = new string[] { "grk_Id","grk_Nazwa"};
-                    if (wn == 1) { return I9YFS.Length.ToString(); }
-                    return I9YFS[wh];
+                    string[] grupa_kh_columns = new string[] { "grk_Id","grk_Nazwa"};
+                    if (count_only == 1) { return grupa_kh_columns.Length.ToString(); }
+                    return grupa_kh_columns[position];
                 case 9:
-                    string[] I10YFS = new string[] { "grt_Id","grt_Nazwa","tw_id"};
-                    if (wn == 1) { return I10YFS.Length.ToString(); }
-                    return I10YFS[wh];
+                    string[] grupa_tw_columns = new string[] { "grt_Id","grt_Nazwa","tw_id"};
+                    if (count_only == 1) { return grupa_tw_columns.Length.ToString(); }
+                    return grupa_tw_columns[position];
                 case 10:
-                    string[] I11YFS = new string[] { "tw_Id","tw_Charakter","tw_Uwagi"};
-                    if (wn == 1) { return I11YFS.Length.ToString(); }
-                    return I11YFS[wh];
+                    string[] opis_columns = new string[] { "tw_Id","tw_Charakter","tw_Uwagi"};
+                    if (count_only == 1) { return opis_columns.Length.ToString(); }
+                    return opis_columns[position];
                 // Unknown kinds report one column, and that column is also named "1".
                 default:
                 return "1";
@@ -1720,10 +1720,10 @@ namespace FenbeNia
             return ret;
         }
         /// <summary>
-        /// Sends one row of the given table as tags named after IKWT columns; the description is
+        /// Sends one row of the given table as tags named after column_name columns; the description is
         /// uploaded by FTP only when its MD5 differs from the stored one.
         /// </summary>
-        public void upload_rekord(string komenda, string nazwa_bazy, string nazwa_where, int id_rekordu, int baza_swith)
+        public void upload_rekord(string komenda, string nazwa_bazy, string nazwa_where, int id_rekordu, int kind)
         {
             string crc_charakter = null;
             string nowy_crc_charakter = null;
@@ -1752,15 +1752,15 @@ namespace FenbeNia
                 }
                 catch { }                
             }            
-            ikwt = baza_swith;
+            column_kind = kind;
             CONVERT c = new CONVERT();
             // The query is "select * from table fragment condition=id"; only row 0 is sent even if
             // more rows match.
-            if (dbase.EXECUTE_SELECT("select * from " + nazwa_bazy + " " + tbwu(baza_swith) + " " + nazwa_where + "=" + id_rekordu.ToString() + "", nazwa_bazy) > 0)
+            if (dbase.EXECUTE_SELECT("select * from " + nazwa_bazy + " " + query_fragment(kind) + " " + nazwa_where + "=" + id_rekordu.ToString() + "", nazwa_bazy) > 0)
             {
                 string order = null;
                 string wart = null;
-                int numx = int.Parse(IKWT(baza_swith, 0, 1));
+                int numx = int.Parse(column_name(kind, 0, 1));
                 order = "<num>" + dbase.GET_ROWS_COUNT() + "</num><num_cols>" + numx + "</num_cols><num_rec>" + "0" + "</num_rec>";
                 bool file_mark_text = false;
                 int jj = 0;
@@ -1769,9 +1769,9 @@ namespace FenbeNia
                     // A column that sets no value (the description, custom fields with upd7 off)
                     // is left out.
                     wart = "";
-                    switch (IKWT(baza_swith, s, 0))
+                    switch (column_name(kind, s, 0))
                     {
-                        case "tw_IdKrajuPochodzenia": wart = dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString();
+                        case "tw_IdKrajuPochodzenia": wart = dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString();
                             wart = c.base64Encode(c.replacer(kod_kraju_2_name(wart)));
                             break;                            
                         // The description is never placed in the tag list; it goes to the server
@@ -1780,7 +1780,7 @@ namespace FenbeNia
                             if (crc_charakter != nowy_crc_charakter)
                             {
                                 x_text_load = true;
-                                string a1 = dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString().Replace("charset=windows-1250", "charset=UTF-8");
+                                string a1 = dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString().Replace("charset=windows-1250", "charset=UTF-8");
                                 if (a1.Length > 0)
                                 {
                                     try
@@ -1810,25 +1810,24 @@ namespace FenbeNia
                                 }
                             }
                             break;
-                        case "tw_nazwa": wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        case "tw_symbol": wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        case "tw_opis": wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        case "tw_Pole1": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        case "tw_Pole2": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        case "tw_Pole3": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        case "tw_Pole4": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        case "tw_Pole5": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        case "tw_Pole6": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        case "tw_Pole7": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        case "tw_Pole8": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        default: string ax3 = dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString(); 
-                            wart = c.replacer(ax3);
+                        case "tw_nazwa": wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        case "tw_symbol": wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        case "tw_opis": wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        case "tw_Pole1": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        case "tw_Pole2": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        case "tw_Pole3": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        case "tw_Pole4": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        case "tw_Pole5": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        case "tw_Pole6": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        case "tw_Pole7": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        case "tw_Pole8": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        default: wart = c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString());
                             break;
                     }
                     // Empty values are left out of the payload rather than sent as empty tags.
                     if (wart != "")
                     {
-                        order = order + "<" + IKWT(this.ikwt, s, 0) + ">" + wart + "</" + IKWT(this.ikwt, s, 0) + ">";
+                        order = order + "<" + column_name(this.column_kind, s, 0) + ">" + wart + "</" + column_name(this.column_kind, s, 0) + ">";
                     }
                     // Checked on each column; the item's group marks it as a gift, which is later
                     // sent in UPDATE_9.
@@ -2197,7 +2196,7 @@ namespace FenbeNia
                     string order = null;
                     // Stock per selected warehouse is listed with its id, stock and reservation;
                     // the item stock is the sum of stock minus reservation.
-                    dbase.EXECUTE_SELECT("select st_Stan,st_StanRez,st_MagId from tw_Stan " + this.tbwu(11) + " and tw_Stan.st_TowId=" + itemId + "", "tw_Stan");
+                    dbase.EXECUTE_SELECT("select st_Stan,st_StanRez,st_MagId from tw_Stan " + this.query_fragment(11) + " and tw_Stan.st_TowId=" + itemId + "", "tw_Stan");
                     int ccount = dbase.GET_ROWS_COUNT();
                     for (int cxl = 0; cxl < ccount; cxl++)
                     {
@@ -2238,7 +2237,7 @@ namespace FenbeNia
             else
             {
                 MainForm.update_prod_additional_data = "";
-                dbase.EXECUTE_SELECT("select st_Stan,st_StanRez from tw_Stan " + this.tbwu(3) + " and tw_Stan.st_TowId=" + itemId + "", "tw_Stan");
+                dbase.EXECUTE_SELECT("select st_Stan,st_StanRez from tw_Stan " + this.query_fragment(3) + " and tw_Stan.st_TowId=" + itemId + "", "tw_Stan");
                 int count = dbase.GET_ROWS_COUNT();
                 for (int counter = 0; counter < count; counter++)
                 {
@@ -2777,7 +2776,7 @@ namespace FenbeNia
         /// <summary>
         /// Same as upload_rekord but the symbol sent is tw_Pole1 and kit data is not added.
         /// </summary>
-        public void UploadRecordSpec(string komenda, string nazwa_bazy, string nazwa_where, int id_rekordu, int baza_swith)
+        public void UploadRecordSpec(string komenda, string nazwa_bazy, string nazwa_where, int id_rekordu, int kind)
         {
             string crc_charakter = null;
             string nowy_crc_charakter = null;
@@ -2816,13 +2815,13 @@ namespace FenbeNia
                 }
                 catch { }
             }
-            ikwt = baza_swith;
+            column_kind = kind;
             CONVERT c = new CONVERT();
-            if (dbase.EXECUTE_SELECT("select * from " + nazwa_bazy + " " + tbwu(baza_swith) + " " + nazwa_where + "=" + id_rekordu.ToString() + "", nazwa_bazy) > 0)
+            if (dbase.EXECUTE_SELECT("select * from " + nazwa_bazy + " " + query_fragment(kind) + " " + nazwa_where + "=" + id_rekordu.ToString() + "", nazwa_bazy) > 0)
             {
                 string order = null;
                 string wart = null;
-                int numx = int.Parse(IKWT(baza_swith, 0, 1));
+                int numx = int.Parse(column_name(kind, 0, 1));
                 order = "<num>" + dbase.GET_ROWS_COUNT() + "</num><num_cols>" + numx + "</num_cols><num_rec>" + "0" + "</num_rec>";
                 bool file_mark_text = false;
                 int jj = 0;
@@ -2831,16 +2830,16 @@ namespace FenbeNia
                     // A column that sets no value (the description, custom fields with upd7 off)
                     // is left out.
                     wart = "";
-                    switch (IKWT(baza_swith, s, 0))
+                    switch (column_name(kind, s, 0))
                     {
-                        case "tw_IdKrajuPochodzenia": wart = dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString();
+                        case "tw_IdKrajuPochodzenia": wart = dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString();
                             wart = c.base64Encode(c.replacer(kod_kraju_2_name(wart)));
                             break;
                         case "tw_Charakter":
                             if (crc_charakter != nowy_crc_charakter)
                             {
                                 x_text_load = true;
-                                string a1 = dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString().Replace("charset=windows-1250", "charset=UTF-8");
+                                string a1 = dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString().Replace("charset=windows-1250", "charset=UTF-8");
                                 if (a1.Length > 0)
                                 {
                                     try
@@ -2870,25 +2869,24 @@ namespace FenbeNia
                                 }
                             }
                             break;
-                        case "tw_nazwa": wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
+                        case "tw_nazwa": wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
                         case "tw_symbol": wart = c.base64Encode(c.replacer(en_pole1)); break;
-                        case "tw_opis": wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        case "tw_Pole1": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        case "tw_Pole2": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        case "tw_Pole3": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        case "tw_Pole4": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        case "tw_Pole5": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        case "tw_Pole6": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        case "tw_Pole7": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
-                        case "tw_Pole8": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString())); break;
+                        case "tw_opis": wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        case "tw_Pole1": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        case "tw_Pole2": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        case "tw_Pole3": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        case "tw_Pole4": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        case "tw_Pole5": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        case "tw_Pole6": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        case "tw_Pole7": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
+                        case "tw_Pole8": if (upd7)wart = c.base64Encode(c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString())); break;
                         default:
-                            string ax3 = dbase.dax().Tables[nazwa_bazy].Rows[0][IKWT(baza_swith, s, 0)].ToString();
-                            wart = c.replacer(ax3);
+                            wart = c.replacer(dbase.dax().Tables[nazwa_bazy].Rows[0][column_name(kind, s, 0)].ToString());
                             break;
                     }
                     if (wart != "")
                     {
-                        order = order + "<" + IKWT(this.ikwt, s, 0) + ">" + wart + "</" + IKWT(this.ikwt, s, 0) + ">";
+                        order = order + "<" + column_name(this.column_kind, s, 0) + ">" + wart + "</" + column_name(this.column_kind, s, 0) + ">";
                     }
                     if (komenda == "UPDATE_5")
                     {
