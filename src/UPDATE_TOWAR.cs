@@ -20,7 +20,7 @@ namespace FenbeNia
         static string FTP_host = null;
         static string FTP_user = null;
         static string FTP_pass = null;
-        static string FTP_patch = null;
+        static string FTP_path = null;
         static string OPTION_STEP12 = null;
         static string AKT_MIN_PRICE = null;
         public static bool is_gratis = false;
@@ -162,7 +162,7 @@ namespace FenbeNia
             URL = dx.load_inistring("setup", "url");
             FTP_user = dx.load_inistring("setup", "user");
             FTP_pass = dx.load_inistring("setup", "pass");
-            FTP_patch = dx.load_inistring("setup", "path");
+            FTP_path = dx.load_inistring("setup", "path");
             AKT_MIN_PRICE = dx.load_inistring("setup", "akt_min_price");
             try { UPLOAD_PIC = Boolean.Parse(dx.load_inistring("setup", "upload_pic").ToString()); }
             catch { }
@@ -1456,7 +1456,7 @@ namespace FenbeNia
             /* userFTP */
             try
             {
-                ftp_Client.FtpClient FTP = new ftp_Client.FtpClient(FTP_host, crypting.crypt_data.decode(FTP_user), crypting.crypt_data.decode(FTP_pass), FTP_patch + "/_pic");
+                ftp_Client.FtpClient FTP = new ftp_Client.FtpClient(FTP_host, crypting.crypt_data.decode(FTP_user), crypting.crypt_data.decode(FTP_pass), FTP_path + "/_pic");
                 if(liczba_zdjec>15)//stala maksymalna
                 {
                     liczba_zdjec=15;
@@ -1509,17 +1509,17 @@ namespace FenbeNia
         /// <summary>
         /// Lower-case hex MD5 of the ASCII bytes; used as a change marker, not for secrecy.
         /// </summary>
-        public static string MD5Encrypt(string valueString)
+        public static string MD5Hash(string valueString)
         {
-            string getValueString = string.Empty;
+            string hex = string.Empty;
             MD5CryptoServiceProvider md5Hasher = new MD5CryptoServiceProvider();
-            byte[] hashPasswordForStoringInConfigFile =
+            byte[] hash =
             md5Hasher.ComputeHash(System.Text.Encoding.ASCII.GetBytes(valueString));
-            for (int i = 0; i < hashPasswordForStoringInConfigFile.Length; i++)
+            for (int i = 0; i < hash.Length; i++)
             {
-                getValueString += hashPasswordForStoringInConfigFile[i].ToString("x2").ToLower();
+                hex += hash[i].ToString("x2");
             }
-            return getValueString;
+            return hex;
         }
         /// <summary>
         /// Returns true when pictures are unchanged. Otherwise writes them to _pic and stores the
@@ -1556,7 +1556,7 @@ namespace FenbeNia
                         // with ids 5 and 7 give 100+0 + 200+7 = 307.
                         sum += int.Parse(dbase.dax().Tables["tw_ZdjecieTw"].Rows[counter][0].ToString()) + (iid * counter);
                     }
-                    crc = MD5Encrypt(sum.ToString());
+                    crc = MD5Hash(sum.ToString());
                 }
                 all_num_pic = count;
             }
@@ -1747,7 +1747,7 @@ namespace FenbeNia
                     dbase.EXECUTE_SELECT("select tw_Charakter from tw__Towar where tw_Id=" + id_rekordu.ToString(), "tw__Towar");
                     if (dbase.GET_ROWS_COUNT() > 0)
                     {
-                        nowy_crc_charakter = UPDATE_TOWAR.MD5Encrypt(dbase.dax().Tables["tw__Towar"].Rows[0][0].ToString());
+                        nowy_crc_charakter = UPDATE_TOWAR.MD5Hash(dbase.dax().Tables["tw__Towar"].Rows[0][0].ToString());
                     }
                 }
                 catch { }                
@@ -1789,7 +1789,7 @@ namespace FenbeNia
                                         files.create_opis("_opis/" + this.itemId.ToString() + ".html", a1.ToString());
                                         try
                                         {
-                                            ftp_Client.FtpClient FTP = new ftp_Client.FtpClient(FTP_host, crypting.crypt_data.decode(FTP_user), crypting.crypt_data.decode(FTP_pass), FTP_patch + "/_opisy");
+                                            ftp_Client.FtpClient FTP = new ftp_Client.FtpClient(FTP_host, crypting.crypt_data.decode(FTP_user), crypting.crypt_data.decode(FTP_pass), FTP_path + "/_opisy");
                                             FTP.Login();
                                             FTP.Upload("_opis/" + this.itemId.ToString() + ".html", false);
                                             FTP.Close();
@@ -2179,7 +2179,7 @@ namespace FenbeNia
                     dbase.EXECUTE_SELECT("select tw_JednMiarySprz from tw__Towar where tw_Id=" + itemId.ToString(), "tw__Towar");
                     if (dbase.GET_ROWS_COUNT() > 0)
                     {
-                        mi = parse_throught_int(dbase.dax().Tables["tw__Towar"].Rows[0][0].ToString());
+                        mi = parse_digits(dbase.dax().Tables["tw__Towar"].Rows[0][0].ToString());
                         if (mi == 0)
                         {
                             mi = 1;
@@ -2643,7 +2643,7 @@ namespace FenbeNia
         /// <summary>
         /// Keeps only digits, e.g. "1,5 kg" gives 15; no digit gives 0.
         /// </summary>
-        private int parse_throught_int(string a)
+        private int parse_digits(string a)
         {
             string b = string.Empty;
             int val = 0;
@@ -2801,7 +2801,7 @@ namespace FenbeNia
                     dbase.EXECUTE_SELECT("select tw_Charakter from tw__Towar where tw_Id=" + id_rekordu.ToString(), "tw__Towar");
                     if (dbase.GET_ROWS_COUNT() > 0)
                     {
-                        nowy_crc_charakter = UPDATE_TOWAR.MD5Encrypt(dbase.dax().Tables["tw__Towar"].Rows[0][0].ToString());
+                        nowy_crc_charakter = UPDATE_TOWAR.MD5Hash(dbase.dax().Tables["tw__Towar"].Rows[0][0].ToString());
                     }
                 }
                 catch { }
@@ -2848,7 +2848,7 @@ namespace FenbeNia
                                         files.create_opis("_opis/" + this.itemId.ToString() + ".html", a1.ToString());
                                         try
                                         {
-                                            ftp_Client.FtpClient FTP = new ftp_Client.FtpClient(FTP_host, crypting.crypt_data.decode(FTP_user), crypting.crypt_data.decode(FTP_pass), FTP_patch + "/_opisy");
+                                            ftp_Client.FtpClient FTP = new ftp_Client.FtpClient(FTP_host, crypting.crypt_data.decode(FTP_user), crypting.crypt_data.decode(FTP_pass), FTP_path + "/_opisy");
                                             FTP.Login();
                                             FTP.Upload("_opis/" + this.itemId.ToString() + ".html", false);
                                             FTP.Close();
