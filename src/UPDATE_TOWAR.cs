@@ -370,19 +370,19 @@ namespace FenbeNia
             // Relies on itemId_avl set by AKT_AVL; if availability was not refreshed the previous
             // value is used.
             dbase.SA("dok__Dokument inner join dok_Pozycja on dok__Dokument.dok_Id=dok_Pozycja.ob_DokHanId", "dok_typ=15 and dok_Status=6 and dok_Pozycja.ob_TowId=" + this.itemId.ToString());
-            int asdf = dbase.GET_ROWS_COUNT();
-            if (asdf > 0)
+            int rows = dbase.GET_ROWS_COUNT();
+            if (rows > 0)
             {
                 int ilosc_zamowiona_u_dostawcy = 0;
-                for (int i = 0; i < asdf; i++)
+                for (int i = 0; i < rows; i++)
                 {
                     try
                     {
                         string ilosc = dbase.dax().Tables[0].Rows[i]["ob_Ilosc"].ToString();
                         // Quantities come with a decimal comma; only the integer part is added,
                         // e.g. "5,0000" counts as 5. Unparsable rows are skipped.
-                        string[] ilosccc = ilosc.Split(',');
-                        ilosc_zamowiona_u_dostawcy += int.Parse(ilosccc[0].ToString());
+                        string[] ilosc_czesci = ilosc.Split(',');
+                        ilosc_zamowiona_u_dostawcy += int.Parse(ilosc_czesci[0].ToString());
                     }
                     catch
                     { }
@@ -1848,14 +1848,14 @@ namespace FenbeNia
                     /* przeliczanie cen */
                     if (UPDATE_TOWAR.price_recount == true)
                     {
-                        string misya = null;
+                        string jednostka = null;
                         try
                         {
                             dbase.EXECUTE_SELECT("select tw_JednMiarySprz from tw__Towar where tw_Id=" + id_rekordu.ToString(), "tw__Towar");
                             if (dbase.GET_ROWS_COUNT() > 0)
                             {
-                                misya = dbase.dax().Tables["tw__Towar"].Rows[0][0].ToString();
-                                order = order + "<price_recount>" + misya.ToString() + "</price_recount>";
+                                jednostka = dbase.dax().Tables["tw__Towar"].Rows[0][0].ToString();
+                                order = order + "<price_recount>" + jednostka.ToString() + "</price_recount>";
                             }
                         }
                         catch { }
@@ -2021,8 +2021,8 @@ namespace FenbeNia
                             string spliter1 = dbase.SCD().Tables["pw_Pole"].Rows[0]["pwp_Select"].ToString();//SELECT kh_Nazwa FROM kh__Kontrahent WHERE kh_Id=@pwd_Fk01
                             string id_wpis = null;
                             string taby = null;
-                            string costam = null;
-                            string costam2 = null;
+                            string value_column = null;
+                            string value = null;
                             try
                             {
                                 string ret = null;
@@ -2043,7 +2043,7 @@ namespace FenbeNia
                                             }
                                             if (sp != "FROM")
                                             {
-                                                costam += sp.Replace(id_wpis, "").Replace(",", "");
+                                                value_column += sp.Replace(id_wpis, "").Replace(",", "");
                                             }
                                             break;
                                         case "FROM":
@@ -2069,7 +2069,7 @@ namespace FenbeNia
                                 {
                                     dbase.SD(taby, id_wpis + "='" + sql_text(val5) + "'");
                                 }
-                                costam2 = dbase.SDD().Tables[taby].Rows[0][costam].ToString();
+                                value = dbase.SDD().Tables[taby].Rows[0][value_column].ToString();
                                 dbase.SD_CLEAR();
                             }
                             catch (Exception ex)
@@ -2083,12 +2083,12 @@ namespace FenbeNia
                                 try
                                 {
                                     dbase.SD(taby, t0_sql[0] + "='" + sql_text(val5) + "'");
-                                    costam2 = dbase.SDD().Tables[taby].Rows[0][t0_sql[1]].ToString();
+                                    value = dbase.SDD().Tables[taby].Rows[0][t0_sql[1]].ToString();
                                     dbase.SD_CLEAR();
                                 }
                                 catch { }
                             }
-                            this.pole_roz_value.Add(costam2);
+                            this.pole_roz_value.Add(value);
                             dbase.SC_CLEAR();
                         }
                     }
@@ -2133,11 +2133,11 @@ namespace FenbeNia
         }        
         //-------------------------------filtr : lampy end filtt
         /*kolejki*/
-        public void COMM(int asd)
+        public void COMM(int action)
         {            
             MainForm.TheMainForm.ESCAPE_CLICKED = false;
             COMMX formx = new COMMX();
-            switch (asd)
+            switch (action)
             {
                 case 0:
                     if (formx.display_C_OK("Czy napewno chcesz przerwać aktualizację ?"))//close software
@@ -2288,8 +2288,8 @@ namespace FenbeNia
                         string moj_mag = lista_mag[i].ToString();
                         varx = "dok__Dokument.dok_Typ = 21 or dok__Dokument.dok_Typ = 2";
                         dbase.EXECUTE_SELECT("SELECT sum(ob_Ilosc) FROM dok__Dokument INNER JOIN dok_Pozycja ON dok_Pozycja.ob_DokHanId = dok__Dokument.dok_Id INNER JOIN tw__Towar ON dok_Pozycja.ob_TowId = tw__Towar.tw_Id where (" + varx + ") and ob_MagId=" + moj_mag + " and tw_Id=" + itemId + "", "sum(ob_Ilosc)");
-                        int ccxc = dbase.GET_ROWS_COUNT();
-                        if (ccxc > 0)
+                        int sold_rows = dbase.GET_ROWS_COUNT();
+                        if (sold_rows > 0)
                         {
                             string[] hap = dbase.dax().Tables[0].Rows[0][0].ToString().Split(',');
                             cpower = int.Parse(hap[0]);
@@ -2298,11 +2298,11 @@ namespace FenbeNia
                                 //usuwanie innych
                                 varx = "dok__Dokument.dok_Typ = 14";
                                 dbase.EXECUTE_SELECT("SELECT sum(ob_Ilosc) FROM dok__Dokument INNER JOIN dok_Pozycja ON dok_Pozycja.ob_DokHanId = dok__Dokument.dok_Id INNER JOIN tw__Towar ON dok_Pozycja.ob_TowId = tw__Towar.tw_Id where (" + varx + ") and ob_MagId=" + moj_mag + " and tw_Id=" + itemId + "", "sum(ob_Ilosc)");
-                                int x165 = dbase.GET_ROWS_COUNT();
-                                if (x165 > 0)
+                                int returned_rows = dbase.GET_ROWS_COUNT();
+                                if (returned_rows > 0)
                                 {
-                                    string[] x245 = dbase.dax().Tables[0].Rows[0][0].ToString().Split(',');
-                                    cpower = cpower - int.Parse(x245[0]);
+                                    string[] returned = dbase.dax().Tables[0].Rows[0][0].ToString().Split(',');
+                                    cpower = cpower - int.Parse(returned[0]);
                                 }
                             }
                             catch
@@ -2382,7 +2382,7 @@ namespace FenbeNia
             Clock_update.Enabled = false;
             // When only blocked items are requested this extra condition is appended to both list
             // queries.
-            string x_akt_xd_only = MainForm.TheMainForm.update_non_active_only ? "and tw_Zablokowany=1" : "";
+            string blocked_only = MainForm.TheMainForm.update_non_active_only ? "and tw_Zablokowany=1" : "";
             try
             {
                 LOG log = new LOG();
@@ -2395,8 +2395,8 @@ namespace FenbeNia
                     catch { UPDATE_TOWAR.tw_upd_start = 0; }
                     if (UPDATE_TOWAR.tw_upd_start > 0)
                     {
-                        COMMX cx23 = new COMMX();
-                        if (!cx23.display_C_OK("Wykryto że nie została dokończona aktualizacja, czy wznowić od punktu zakończenia ?"))
+                        COMMX question = new COMMX();
+                        if (!question.display_C_OK("Wykryto że nie została dokończona aktualizacja, czy wznowić od punktu zakończenia ?"))
                         {
                             UPDATE_TOWAR.tw_upd_start = 0;
                         }
@@ -2406,7 +2406,7 @@ namespace FenbeNia
                     // column is at least AKT_MIN_PRICE are counted; the same filter must be
                     // repeated in the per-item query or the counter and the row fetched drift
                     // apart.
-                    x.SOA_INNER_JOIN("tw_Id,tw_Nazwa,tw_SklepInternet", "Tw__Towar", "tw_Id>" + UPDATE_TOWAR.tw_upd_start + " and " + UPDATE_TOWAR.INI_domyslna_cena_nazwa + ">=" + UPDATE_TOWAR.AKT_MIN_PRICE + " " + x_akt_xd_only+" order by tw__Towar.tw_Id", this.pos, "INNER JOIN tw_Cena on tw__Towar.tw_Id=tw_Cena.tc_IdTowar");
+                    x.SOA_INNER_JOIN("tw_Id,tw_Nazwa,tw_SklepInternet", "Tw__Towar", "tw_Id>" + UPDATE_TOWAR.tw_upd_start + " and " + UPDATE_TOWAR.INI_domyslna_cena_nazwa + ">=" + UPDATE_TOWAR.AKT_MIN_PRICE + " " + blocked_only+" order by tw__Towar.tw_Id", this.pos, "INNER JOIN tw_Cena on tw__Towar.tw_Id=tw_Cena.tc_IdTowar");
                     this.akt_line_rows_count = x.GET_ROWS_COUNT();
                     /* kawlek akt */
                     this.check_timer();
@@ -2434,7 +2434,7 @@ namespace FenbeNia
                         // count; when pos passes the end the indexing throws
                         // IndexOutOfRangeException, which is handled below as the normal end of
                         // the run.
-                        string[] start_xc = dbase.SOA_INNER_JOIN("tw_Id,tw_Nazwa,tw_SklepInternet", "Tw__Towar", "tw_Id>" + UPDATE_TOWAR.tw_upd_start + " and " + UPDATE_TOWAR.INI_domyslna_cena_nazwa + ">=" + UPDATE_TOWAR.AKT_MIN_PRICE + " " + x_akt_xd_only + " order by tw__Towar.tw_Id", this.pos, "INNER JOIN tw_Cena on tw__Towar.tw_Id=tw_Cena.tc_IdTowar");
+                        string[] item = dbase.SOA_INNER_JOIN("tw_Id,tw_Nazwa,tw_SklepInternet", "Tw__Towar", "tw_Id>" + UPDATE_TOWAR.tw_upd_start + " and " + UPDATE_TOWAR.INI_domyslna_cena_nazwa + ">=" + UPDATE_TOWAR.AKT_MIN_PRICE + " " + blocked_only + " order by tw__Towar.tw_Id", this.pos, "INNER JOIN tw_Cena on tw__Towar.tw_Id=tw_Cena.tc_IdTowar");
                         double reduse = 0;
                         int position = 0;
                         try
@@ -2482,7 +2482,7 @@ namespace FenbeNia
                         sptx = xxx.Hours.ToString("00") + ":" + xxx.Minutes.ToString("00") + ":" + xxx.Seconds.ToString("00");
                         UPD_to_end_time = "\nDo końca aktualizacji " + sptx + "\nWykonano " + procentx.ToString() + " %";
                         string promo_percent = null;
-                        if (Boolean.Parse(start_xc[2].ToString()))
+                        if (Boolean.Parse(item[2].ToString()))
                         {
                             promo_percent = "Tak";
                         }
@@ -2490,10 +2490,10 @@ namespace FenbeNia
                         {
                             promo_percent = "Nie";
                         }
-                        string x = this.get_update_name(int.Parse(start_xc[0]));
-                        MainForm.TheMainForm.show_baloon("akt", "\n" + start_xc[1].ToString() + "\n" + (int.Parse(this.pos.ToString()) + 1) + " z " + this.akt_line_rows_count + this.UPD_to_end_time);
+                        string x = this.get_update_name(int.Parse(item[0]));
+                        MainForm.TheMainForm.show_baloon("akt", "\n" + item[1].ToString() + "\n" + (int.Parse(this.pos.ToString()) + 1) + " z " + this.akt_line_rows_count + this.UPD_to_end_time);
                         UPD_all_time = double.Parse(Math.Floor(x4.TotalSeconds).ToString());
-                        int me = int.Parse(start_xc[0]);
+                        int me = int.Parse(item[0]);
                         this.current_akt_ID = me;
                         // Blocks this UI tick until the item's worker thread ends, while still
                         // pumping messages inside UPDATE. The watchdog waits meanwhile, so its
@@ -2554,8 +2554,8 @@ namespace FenbeNia
                                 log.clear_last_update();
                                 this.timer.Stop();
                                 TimeSpan x3 = TimeSpan.FromSeconds(UPD_all_time);
-                                string sssm = x3.Hours.ToString("00") + ":" + x3.Minutes.ToString("00") + ":" + x3.Seconds.ToString("00");
-                                MainForm.TheMainForm.show_baloon("akt", " - zakończono aktualizację\nAktualizacja trwała:" + sssm);
+                                string duration = x3.Hours.ToString("00") + ":" + x3.Minutes.ToString("00") + ":" + x3.Seconds.ToString("00");
+                                MainForm.TheMainForm.show_baloon("akt", " - zakończono aktualizację\nAktualizacja trwała:" + duration);
                             }
                             else
                             {
@@ -2577,8 +2577,8 @@ namespace FenbeNia
                         log.clear_last_update();
                         this.timer.Stop();
                         TimeSpan x3 = TimeSpan.FromSeconds(UPD_all_time);
-                        string sssm = x3.Hours.ToString("00") + ":" + x3.Minutes.ToString("00") + ":" + x3.Seconds.ToString("00");
-                        MainForm.TheMainForm.show_baloon("akt", " - zakończono aktualizację\nAktualizacja trwała:" + sssm);
+                        string duration = x3.Hours.ToString("00") + ":" + x3.Minutes.ToString("00") + ":" + x3.Seconds.ToString("00");
+                        MainForm.TheMainForm.show_baloon("akt", " - zakończono aktualizację\nAktualizacja trwała:" + duration);
                     }
                     catch (System.Exception ex)
                     {
@@ -2609,36 +2609,36 @@ namespace FenbeNia
         /// </summary>
         public void large_query(int itemId)
         {
-            string error_fata = null;
+            string payload = null;
             try
             {
-                string xyz = "select sum(st_Stan)st_Stan,sum(st_StanRez)st_StanRez,grt_Id,tw_Symbol,tw_Id,tw_Nazwa,tw_PKWiU,tw_Sww,tw_DostSymbol,tw_CzasDostawy,tw_IdGrupa,tw_SklepInternet,tw_Pole1,tw_Pole2,tw_Pole3,tw_Pole4,tw_Pole5,tw_Pole6,tw_Pole7,tw_Pole8,tw_Uwagi,tw_IdProducenta,tw_Masa,tw_IdGrupa,vat_Stawka,grt_Nazwa,ctw_Nazwa,adr_Nazwa, tc_CenaNetto0,tc_CenaNetto1,tc_CenaNetto2,tc_CenaNetto3,tc_CenaNetto4,tc_CenaNetto5,tc_CenaNetto6,tc_CenaNetto7,tc_CenaNetto8,tc_CenaNetto9,tc_CenaNetto10,tc_CenaBrutto0,tc_CenaBrutto1,tc_CenaBrutto2,tc_CenaBrutto3,tc_CenaBrutto4,tc_CenaBrutto5,tc_CenaBrutto6,tc_CenaBrutto7,tc_CenaBrutto8,tc_CenaBrutto9,tc_CenaBrutto10";
-                xyz = xyz + " from tw_Stan ";
-                xyz = xyz + " inner join tw__Towar on tw__Towar.tw_Id = tw_Stan.st_TowId ";
-                xyz = xyz + " inner join sl_StawkaVAT on tw__Towar.tw_IdVatSp = sl_StawkaVAT.vat_Id ";
-                xyz = xyz + " inner join sl_GrupaTw on tw__Towar.tw_IdGrupa = sl_GrupaTw.grt_Id ";
-                xyz = xyz + " inner join tw_CechaTw on tw__Towar.tw_Id = tw_CechaTw.cht_IdTowar ";
-                xyz = xyz + " inner join sl_CechaTw on sl_CechaTw.ctw_Id = tw_CechaTw.cht_IdCecha ";
-                xyz = xyz + " inner join kh__Kontrahent on tw__Towar.tw_IdProducenta = kh__Kontrahent.kh_Id ";
-                xyz = xyz + " inner join adr__Ewid on adr__Ewid.adr_IdObiektu = kh__Kontrahent.kh_Id ";
-                xyz = xyz + " inner join tw_Cena on tw__Towar.tw_Id = tw_Cena.tc_IdTowar ";
-                xyz = xyz + " where st_TowId='" + itemId + "' and adr_TypAdresu='1' and tc_CenaNetto1>=" + UPDATE_TOWAR.AKT_MIN_PRICE + "";
+                string query = "select sum(st_Stan)st_Stan,sum(st_StanRez)st_StanRez,grt_Id,tw_Symbol,tw_Id,tw_Nazwa,tw_PKWiU,tw_Sww,tw_DostSymbol,tw_CzasDostawy,tw_IdGrupa,tw_SklepInternet,tw_Pole1,tw_Pole2,tw_Pole3,tw_Pole4,tw_Pole5,tw_Pole6,tw_Pole7,tw_Pole8,tw_Uwagi,tw_IdProducenta,tw_Masa,tw_IdGrupa,vat_Stawka,grt_Nazwa,ctw_Nazwa,adr_Nazwa, tc_CenaNetto0,tc_CenaNetto1,tc_CenaNetto2,tc_CenaNetto3,tc_CenaNetto4,tc_CenaNetto5,tc_CenaNetto6,tc_CenaNetto7,tc_CenaNetto8,tc_CenaNetto9,tc_CenaNetto10,tc_CenaBrutto0,tc_CenaBrutto1,tc_CenaBrutto2,tc_CenaBrutto3,tc_CenaBrutto4,tc_CenaBrutto5,tc_CenaBrutto6,tc_CenaBrutto7,tc_CenaBrutto8,tc_CenaBrutto9,tc_CenaBrutto10";
+                query = query + " from tw_Stan ";
+                query = query + " inner join tw__Towar on tw__Towar.tw_Id = tw_Stan.st_TowId ";
+                query = query + " inner join sl_StawkaVAT on tw__Towar.tw_IdVatSp = sl_StawkaVAT.vat_Id ";
+                query = query + " inner join sl_GrupaTw on tw__Towar.tw_IdGrupa = sl_GrupaTw.grt_Id ";
+                query = query + " inner join tw_CechaTw on tw__Towar.tw_Id = tw_CechaTw.cht_IdTowar ";
+                query = query + " inner join sl_CechaTw on sl_CechaTw.ctw_Id = tw_CechaTw.cht_IdCecha ";
+                query = query + " inner join kh__Kontrahent on tw__Towar.tw_IdProducenta = kh__Kontrahent.kh_Id ";
+                query = query + " inner join adr__Ewid on adr__Ewid.adr_IdObiektu = kh__Kontrahent.kh_Id ";
+                query = query + " inner join tw_Cena on tw__Towar.tw_Id = tw_Cena.tc_IdTowar ";
+                query = query + " where st_TowId='" + itemId + "' and adr_TypAdresu='1' and tc_CenaNetto1>=" + UPDATE_TOWAR.AKT_MIN_PRICE + "";
                 if (UPDATE_TOWAR.ALL_MAG_AKT == false)
                 {
-                    xyz = xyz + " and st_MagId='" + UPDATE_TOWAR.WM + "' ";
+                    query = query + " and st_MagId='" + UPDATE_TOWAR.WM + "' ";
                 }
-                xyz = xyz + " group by grt_Id,tw_Symbol,tw_Id,tw_Nazwa,tw_PKWiU,tw_Sww,tw_DostSymbol,tw_CzasDostawy,tw_IdGrupa,tw_SklepInternet,tw_Pole1,tw_Pole2,tw_Pole3,tw_Pole4,tw_Pole5,tw_Pole6,tw_Pole7,tw_Pole8,tw_Uwagi,tw_IdProducenta,tw_Masa,tw_IdGrupa,vat_Stawka,grt_Nazwa,ctw_Nazwa,adr_Nazwa,tc_CenaNetto0,tc_CenaNetto1,tc_CenaNetto2,tc_CenaNetto3,tc_CenaNetto4,tc_CenaNetto5,tc_CenaNetto6,tc_CenaNetto7,tc_CenaNetto8,tc_CenaNetto9,tc_CenaNetto10,tc_CenaBrutto0,tc_CenaBrutto1,tc_CenaBrutto2,tc_CenaBrutto3,tc_CenaBrutto4,tc_CenaBrutto5,tc_CenaBrutto6,tc_CenaBrutto7,tc_CenaBrutto8,tc_CenaBrutto9,tc_CenaBrutto10";
-                dbase.EXECUTE_SELECT(xyz, "tw_Stan");
-                error_fata = "<P1>" + UPDATE_TOWAR.INI_domyslna_cena_nazwa + "</P1>";
-                error_fata = error_fata + "<P2>" + UPDATE_TOWAR.OPTION_STEP12 + "</P2>";
+                query = query + " group by grt_Id,tw_Symbol,tw_Id,tw_Nazwa,tw_PKWiU,tw_Sww,tw_DostSymbol,tw_CzasDostawy,tw_IdGrupa,tw_SklepInternet,tw_Pole1,tw_Pole2,tw_Pole3,tw_Pole4,tw_Pole5,tw_Pole6,tw_Pole7,tw_Pole8,tw_Uwagi,tw_IdProducenta,tw_Masa,tw_IdGrupa,vat_Stawka,grt_Nazwa,ctw_Nazwa,adr_Nazwa,tc_CenaNetto0,tc_CenaNetto1,tc_CenaNetto2,tc_CenaNetto3,tc_CenaNetto4,tc_CenaNetto5,tc_CenaNetto6,tc_CenaNetto7,tc_CenaNetto8,tc_CenaNetto9,tc_CenaNetto10,tc_CenaBrutto0,tc_CenaBrutto1,tc_CenaBrutto2,tc_CenaBrutto3,tc_CenaBrutto4,tc_CenaBrutto5,tc_CenaBrutto6,tc_CenaBrutto7,tc_CenaBrutto8,tc_CenaBrutto9,tc_CenaBrutto10";
+                dbase.EXECUTE_SELECT(query, "tw_Stan");
+                payload = "<P1>" + UPDATE_TOWAR.INI_domyslna_cena_nazwa + "</P1>";
+                payload = payload + "<P2>" + UPDATE_TOWAR.OPTION_STEP12 + "</P2>";
                 for (int i = 0; i < 50; i++)
                 {
-                    error_fata = error_fata + "<" + dbase.dax().Tables["tw_Stan"].Columns[i].ColumnName.ToString() + ">" + dbase.dax().Tables["tw_Stan"].Rows[0][i].ToString() + "</" + dbase.dax().Tables["tw_Stan"].Columns[i].ColumnName.ToString() + ">";
+                    payload = payload + "<" + dbase.dax().Tables["tw_Stan"].Columns[i].ColumnName.ToString() + ">" + dbase.dax().Tables["tw_Stan"].Rows[0][i].ToString() + "</" + dbase.dax().Tables["tw_Stan"].Columns[i].ColumnName.ToString() + ">";
                 }
             }
             catch
             { }
-            this.send("UPDATE_111", error_fata);
+            this.send("UPDATE_111", payload);
         }
         /// <summary>
         /// Keeps only digits, e.g. "1,5 kg" gives 15; no digit gives 0.
@@ -2665,17 +2665,17 @@ namespace FenbeNia
         /// </summary>
         private string ColumnNameDetect(string table_name)
         {
-            string butla = null;
+            string name_column = null;
             switch (table_name)
             {
                 case "kh__Kontrahent":
-                    butla = "kh_Symbol";
+                    name_column = "kh_Symbol";
                     break;
                 default:
-                    butla = "_Nazwa";
+                    name_column = "_Nazwa";
                     break;
             }
-            string query = "select column_name from information_schema.columns where (column_name like '%_Id%' or column_name like '%" + butla + "%' ) and table_name ='" + sql_text(table_name) + "'";
+            string query = "select column_name from information_schema.columns where (column_name like '%_Id%' or column_name like '%" + name_column + "%' ) and table_name ='" + sql_text(table_name) + "'";
             dbase.EXECUTE_SELECT(query, "information_schema.columns");
             string retr = dbase.dax().Tables["information_schema.columns"].Rows[0][0].ToString();//kh_id
             string retr1 = dbase.dax().Tables["information_schema.columns"].Rows[1][0].ToString();//kh_Nazwa
@@ -2725,16 +2725,16 @@ namespace FenbeNia
             for (int counter = 0; counter < count; counter++)
             {
                 string hap_cecha = data_base.dax().Tables["sl_CechaTw"].Rows[counter]["ctw_Nazwa"].ToString();
-                string[] hahp;
-                string hahp2;
+                string[] names;
+                string name;
                 // Feature settings may hold a comma separated list of names.
                 if (UPDATE_TOWAR.WS_CECHA1.IndexOf(',') != (-1))
                 {
-                    hahp = UPDATE_TOWAR.WS_CECHA1.Split(',');
-                    foreach (string yt in hahp)
+                    names = UPDATE_TOWAR.WS_CECHA1.Split(',');
+                    foreach (string yt in names)
                     {
-                        hahp2 = yt;//act
-                        if ((hap_cecha == hahp2) && (UPDATE_TOWAR.WS_MAG1 > 0))
+                        name = yt;//act
+                        if ((hap_cecha == name) && (UPDATE_TOWAR.WS_MAG1 > 0))
                         {
                             magazyn = WS_MAG1;
                             break;
@@ -2750,11 +2750,11 @@ namespace FenbeNia
                 }
                 if (UPDATE_TOWAR.WS_CECHA2.IndexOf(',') != (-1))
                 {
-                    hahp = UPDATE_TOWAR.WS_CECHA2.Split(',');
-                    foreach (string yt in hahp)
+                    names = UPDATE_TOWAR.WS_CECHA2.Split(',');
+                    foreach (string yt in names)
                     {
-                        hahp2 = yt;//act
-                        if ((hap_cecha == hahp2) && (UPDATE_TOWAR.WS_MAG2 > 0))
+                        name = yt;//act
+                        if ((hap_cecha == name) && (UPDATE_TOWAR.WS_MAG2 > 0))
                         {
                             magazyn = WS_MAG2;
                             break;
@@ -2905,14 +2905,14 @@ namespace FenbeNia
                     /* przeliczanie cen */
                     if (UPDATE_TOWAR.price_recount == true)
                     {
-                        string misya = null;
+                        string jednostka = null;
                         try
                         {
                             dbase.EXECUTE_SELECT("select tw_JednMiarySprz from tw__Towar where tw_Id=" + id_rekordu.ToString(), "tw__Towar");
                             if (dbase.GET_ROWS_COUNT() > 0)
                             {
-                                misya = dbase.dax().Tables["tw__Towar"].Rows[0][0].ToString();
-                                order = order + "<price_recount>" + misya.ToString() + "</price_recount>";
+                                jednostka = dbase.dax().Tables["tw__Towar"].Rows[0][0].ToString();
+                                order = order + "<price_recount>" + jednostka.ToString() + "</price_recount>";
                             }
                         }
                         catch { }
