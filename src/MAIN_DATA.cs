@@ -24,12 +24,10 @@ namespace FenbeNia
 
         public string load_inistring(string section, string what)
         {
-            string odczyt_ini = null;
             // Reads fenbenia.ini from the Windows system folder, the same file SYSTEM uses. Every
             // call opens the file again.
             Ini.IniFile MyIni = new Ini.IniFile(System.Environment.GetFolderPath(System.Environment.SpecialFolder.System) + "\\" + ini_name + ".ini");
-            odczyt_ini = MyIni.IniReadValue(section, what);
-            return odczyt_ini;
+            return MyIni.IniReadValue(section, what);
         }
 
         public int load_ini(string section, string what)
@@ -39,7 +37,7 @@ namespace FenbeNia
             odczyt_ini = MyIni.IniReadValue(section, what);
             // The key must hold an integer. An empty or non-numeric value makes Int32.Parse throw
             // FormatException.
-            return Int32.Parse(odczyt_ini.ToString());
+            return Int32.Parse(odczyt_ini);
         }
 
         /// <summary>

@@ -9,11 +9,6 @@ namespace FenbeNia
     // Wysyłanie i odbieranie danych
     public class SEND
     {
-        private System.IO.Stream newStream;
-        private System.IO.Stream oldStream;
-        private byte[] bufferIn; // Buffer
-        private int readSize;
-
         /// <summary>
         /// Holds the text of the last reply, or "ERROR" after any failure. Callers read it once the
         /// call has returned.
@@ -124,9 +119,8 @@ namespace FenbeNia
                 var sr = new System.IO.StreamReader(webresponse.GetResponseStream(), Encoding.GetEncoding("ISO-8859-2"));
                 var text = sr.ReadToEnd();
                 sr.Close();
-                getResponse = text.ToString(); // odpowiedź w postaci znaków (text)
+                getResponse = text; // odpowiedź w postaci znaków (text)
                 webresponse.Close();
-                text = "";
             }
             catch (WebException ex)
             {
@@ -156,8 +150,6 @@ namespace FenbeNia
         /// </summary>
         public void PostData(string command, string data_to_send)
         {
-            UTF8Encoding encoding = new UTF8Encoding();
-
             try
             {
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(host_link + "/navireo_panel.php");
@@ -183,7 +175,7 @@ namespace FenbeNia
                 var sr = new System.IO.StreamReader(webresponse.GetResponseStream(), Encoding.GetEncoding("ISO-8859-2"));
                 var text = sr.ReadToEnd();
                 sr.Close();
-                getResponse = text.ToString(); // odpowiedź w postaci znaków (text)
+                getResponse = text; // odpowiedź w postaci znaków (text)
                 webresponse.Close();
             }
             catch (WebException ex)
