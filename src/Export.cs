@@ -282,7 +282,6 @@ namespace FenbeNia
                 // hour earlier (3600 s), so a type 1 entry is rechecked at most about once an
                 // hour.
                 int unix_time = (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
-                ArrayList check = new ArrayList();
 
                 check_payment = 0;
                 

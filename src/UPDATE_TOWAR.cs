@@ -1643,7 +1643,6 @@ namespace FenbeNia
                 DBASE dbase = new DBASE();
                 dbase.EXECUTE_SELECT("select tw_IdGrupa from tw__Towar where tw_Id='" + ID_towar + "'", "tw__Towar");
                 this.id_grupy_glownej = "<itemId>" + ID_towar.ToString() + "</itemId><menuid_cat>" + dbase.dax().Tables[0].Rows[0][0].ToString() + "</menuid_cat>";
-                ArrayList al = new ArrayList();
                 dbase.EXECUTE_SELECT("select ctw_Id,ctw_Nazwa from sl_CechaTw inner join Tw_CechaTw on Tw_CechaTw.cht_IdCecha = sl_CechaTw.ctw_Id where Tw_CechaTw.cht_IdTowar='" + ID_towar + "' order by ctw_Nazwa", "sl_CechaTw");
                 int count = dbase.GET_ROWS_COUNT();
                 string data = null;
@@ -1762,8 +1761,6 @@ namespace FenbeNia
                 string wart = null;
                 int numx = int.Parse(column_name(kind, 0, 1));
                 order = "<num>" + dbase.GET_ROWS_COUNT() + "</num><num_cols>" + numx + "</num_cols><num_rec>" + "0" + "</num_rec>";
-                bool file_mark_text = false;
-                int jj = 0;
                 for (int s = 0; s < numx; s++)
                 {
                     // A column that sets no value (the description, custom fields with upd7 off)
@@ -2315,9 +2312,7 @@ namespace FenbeNia
                 MainForm.update_prod_additional_data = "\nSprzedano:" + x_mags_data + "\nRazem : " + all_avl.ToString();
             }
             catch { }
-            string rozmiar = "<itemId>" + itemId.ToString() + "</itemId><avl>" + itemss_stock.ToString() + "</avl><all_avl>" + all_avl + "</all_avl>";
-            string stan_rezerwacja = rozmiar;
-            send("UPDATE_3", stan_rezerwacja);
+            send("UPDATE_3", "<itemId>" + itemId.ToString() + "</itemId><avl>" + itemss_stock.ToString() + "</avl><all_avl>" + all_avl + "</all_avl>");
         }
         public void opis_cen()
         {
@@ -2377,7 +2372,7 @@ namespace FenbeNia
             Clock_update.Start();
             Clock_update.Tick += new EventHandler(akt_line_start);
         }
-        public void akt_line_start(object sender, EventArgs ece)
+        public void akt_line_start(object sender, EventArgs e)
         {
             Clock_update.Enabled = false;
             // When only blocked items are requested this extra condition is appended to both list
@@ -2439,7 +2434,7 @@ namespace FenbeNia
                         int position = 0;
                         try
                         {
-                            position = int.Parse(this.pos.ToString()) + 1;
+                            position = this.pos + 1;
                             // Integer division before assignment, so the percentage is truncated:
                             // position 3 of 7 rows gives 300/7 = 42, not 42.86. Only the last item
                             // reaches exactly 100.
@@ -2491,8 +2486,8 @@ namespace FenbeNia
                             promo_percent = "Nie";
                         }
                         string x = this.get_update_name(int.Parse(item[0]));
-                        MainForm.TheMainForm.show_baloon("akt", "\n" + item[1].ToString() + "\n" + (int.Parse(this.pos.ToString()) + 1) + " z " + this.akt_line_rows_count + this.UPD_to_end_time);
-                        UPD_all_time = double.Parse(Math.Floor(x4.TotalSeconds).ToString());
+                        MainForm.TheMainForm.show_baloon("akt", "\n" + item[1].ToString() + "\n" + (this.pos + 1) + " z " + this.akt_line_rows_count + this.UPD_to_end_time);
+                        UPD_all_time = Math.Floor(x4.TotalSeconds);
                         int me = int.Parse(item[0]);
                         this.current_akt_ID = me;
                         // Blocks this UI tick until the item's worker thread ends, while still
@@ -2716,12 +2711,9 @@ namespace FenbeNia
         private int ItemId2Mag()
         {
             int magazyn = UPDATE_TOWAR.WM;
-            string condition = null;
             DBASE data_base = new DBASE();
-            ArrayList lista_mag = new ArrayList();
             data_base.EXECUTE_SELECT("select ctw_Id,ctw_Nazwa from sl_CechaTw inner join Tw_CechaTw on Tw_CechaTw.cht_IdCecha = sl_CechaTw.ctw_Id where Tw_CechaTw.cht_IdTowar='" + itemId + "' order by ctw_Nazwa", "sl_CechaTw");
             int count = data_base.GET_ROWS_COUNT();
-            string data = null;
             for (int counter = 0; counter < count; counter++)
             {
                 string hap_cecha = data_base.dax().Tables["sl_CechaTw"].Rows[counter]["ctw_Nazwa"].ToString();
@@ -2823,8 +2815,6 @@ namespace FenbeNia
                 string wart = null;
                 int numx = int.Parse(column_name(kind, 0, 1));
                 order = "<num>" + dbase.GET_ROWS_COUNT() + "</num><num_cols>" + numx + "</num_cols><num_rec>" + "0" + "</num_rec>";
-                bool file_mark_text = false;
-                int jj = 0;
                 for (int s = 0; s < numx; s++)
                 {
                     // A column that sets no value (the description, custom fields with upd7 off)
