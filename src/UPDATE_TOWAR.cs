@@ -164,7 +164,7 @@ namespace FenbeNia
             FTP_pass = dx.load_inistring("setup", "pass");
             FTP_path = dx.load_inistring("setup", "path");
             AKT_MIN_PRICE = dx.load_inistring("setup", "akt_min_price");
-            try { UPLOAD_PIC = Boolean.Parse(dx.load_inistring("setup", "upload_pic").ToString()); }
+            try { UPLOAD_PIC = Boolean.Parse(dx.load_inistring("setup", "upload_pic")); }
             catch { }
             INI_domyslna_cena_nazwa = dx.load_inistring("setup", "domyslna_cena_nazwa");
             // An empty setting falls back to net price 1 as the column used for the minimum price
@@ -173,11 +173,11 @@ namespace FenbeNia
             {
                 INI_domyslna_cena_nazwa = "tc_CenaNetto1";
             }
-            try { UPDATE_TOWAR.ALL_MAG_AKT = Boolean.Parse(dx.load_inistring("setup", "all_mag_akt").ToString()); }
+            try { UPDATE_TOWAR.ALL_MAG_AKT = Boolean.Parse(dx.load_inistring("setup", "all_mag_akt")); }
             catch { }
-            try { UPDATE_TOWAR.ORDER_ZERO = Boolean.Parse(dx.load_inistring("setup", "order_zero").ToString()); }
+            try { UPDATE_TOWAR.ORDER_ZERO = Boolean.Parse(dx.load_inistring("setup", "order_zero")); }
             catch { }
-            try { UPDATE_TOWAR.ORDER_ZERO_SPEC = Boolean.Parse(dx.load_inistring("setup", "order_zero_spec").ToString()); }
+            try { UPDATE_TOWAR.ORDER_ZERO_SPEC = Boolean.Parse(dx.load_inistring("setup", "order_zero_spec")); }
             catch { }
             try { UPDATE_TOWAR.ORDER_ZERO_PRICE_START = dx.load_inistring("setup", "order_zero_price_start"); }
             catch { }
@@ -186,12 +186,12 @@ namespace FenbeNia
             // the failing one.
             try
             {
-                UPDATE_TOWAR.upd1 = Boolean.Parse(dx.load_inistring("setup", "upd1").ToString());
-                UPDATE_TOWAR.upd2 = Boolean.Parse(dx.load_inistring("setup", "upd2").ToString());
-                UPDATE_TOWAR.upd3 = Boolean.Parse(dx.load_inistring("setup", "upd3").ToString());
-                UPDATE_TOWAR.upd4 = Boolean.Parse(dx.load_inistring("setup", "upd4").ToString());
-                UPDATE_TOWAR.upd5 = Boolean.Parse(dx.load_inistring("setup", "upd5").ToString());
-                UPDATE_TOWAR.upd6 = Boolean.Parse(dx.load_inistring("setup", "upd6").ToString());
+                UPDATE_TOWAR.upd1 = Boolean.Parse(dx.load_inistring("setup", "upd1"));
+                UPDATE_TOWAR.upd2 = Boolean.Parse(dx.load_inistring("setup", "upd2"));
+                UPDATE_TOWAR.upd3 = Boolean.Parse(dx.load_inistring("setup", "upd3"));
+                UPDATE_TOWAR.upd4 = Boolean.Parse(dx.load_inistring("setup", "upd4"));
+                UPDATE_TOWAR.upd5 = Boolean.Parse(dx.load_inistring("setup", "upd5"));
+                UPDATE_TOWAR.upd6 = Boolean.Parse(dx.load_inistring("setup", "upd6"));
             }
             catch (Exception)
             {
@@ -204,7 +204,7 @@ namespace FenbeNia
             }
             try
             {
-                UPDATE_TOWAR.update_www = Boolean.Parse(dx.load_inistring("setup", "update_www").ToString());
+                UPDATE_TOWAR.update_www = Boolean.Parse(dx.load_inistring("setup", "update_www"));
             }
             catch
             {
@@ -212,7 +212,7 @@ namespace FenbeNia
             }
             try
             {
-                UPDATE_TOWAR.upd7 = Boolean.Parse(dx.load_inistring("setup", "upd7").ToString());
+                UPDATE_TOWAR.upd7 = Boolean.Parse(dx.load_inistring("setup", "upd7"));
             }
             catch
             {
@@ -220,7 +220,7 @@ namespace FenbeNia
             }
             try
             {
-                UPDATE_TOWAR.upd8 = Boolean.Parse(dx.load_inistring("setup", "upd8").ToString());
+                UPDATE_TOWAR.upd8 = Boolean.Parse(dx.load_inistring("setup", "upd8"));
             }
             catch
             {
@@ -228,7 +228,7 @@ namespace FenbeNia
             }
             try
             {
-                UPDATE_TOWAR.upd9 = Boolean.Parse(dx.load_inistring("setup", "upd9").ToString());
+                UPDATE_TOWAR.upd9 = Boolean.Parse(dx.load_inistring("setup", "upd9"));
             }
             catch
             {
@@ -241,7 +241,7 @@ namespace FenbeNia
             int ff = 0;
             try
             {
-                string path = dx.load_inistring("setup", "navireo_baza").ToString();
+                string path = dx.load_inistring("setup", "navireo_baza");
                 int count = dx.load_ini("magazyny" + path, "num");
                 for (int cc = 0; cc < count; cc++)
                 {
@@ -275,23 +275,23 @@ namespace FenbeNia
             }
             try
             {
-                UPDATE_TOWAR.price_recount = Boolean.Parse(dx.load_inistring("setup", "price_recount").ToString());
+                UPDATE_TOWAR.price_recount = Boolean.Parse(dx.load_inistring("setup", "price_recount"));
             }
             catch
             { }
             try
             {
-                UPDATE_TOWAR.state_mag_recount = Boolean.Parse(dx.load_inistring("setup", "state_mag_recount").ToString());
+                UPDATE_TOWAR.state_mag_recount = Boolean.Parse(dx.load_inistring("setup", "state_mag_recount"));
             }
             catch
             { }
             try
             {
-                UPDATE_TOWAR.MOVE_WS = Boolean.Parse(dx.load_inistring("setup", "navireo_move_ws").ToString());
-                UPDATE_TOWAR.WS_CECHA1 = dx.load_inistring("setup", "navireo_ws_cecha1").ToString();
-                UPDATE_TOWAR.WS_CECHA2 = dx.load_inistring("setup", "navireo_ws_cecha2").ToString();
-                UPDATE_TOWAR.WS_MAG1 = int.Parse(dx.load_inistring("setup", "navireo_ws_mag1_magazyn").ToString());
-                UPDATE_TOWAR.WS_MAG2 = int.Parse(dx.load_inistring("setup", "navireo_ws_mag2_magazyn").ToString());
+                UPDATE_TOWAR.MOVE_WS = Boolean.Parse(dx.load_inistring("setup", "navireo_move_ws"));
+                UPDATE_TOWAR.WS_CECHA1 = dx.load_inistring("setup", "navireo_ws_cecha1");
+                UPDATE_TOWAR.WS_CECHA2 = dx.load_inistring("setup", "navireo_ws_cecha2");
+                UPDATE_TOWAR.WS_MAG1 = int.Parse(dx.load_inistring("setup", "navireo_ws_mag1_magazyn"));
+                UPDATE_TOWAR.WS_MAG2 = int.Parse(dx.load_inistring("setup", "navireo_ws_mag2_magazyn"));
             }
             catch
             { }
@@ -308,8 +308,8 @@ namespace FenbeNia
             }
             try
             {
-                UPDATE_TOWAR.export_adt_c_opt = Boolean.Parse(dx.load_inistring("setup", "export_adt_c_opt").ToString());
-                UPDATE_TOWAR.export_adt_c_desc = dx.load_inistring("setup", "export_adt_c_desc").ToString();
+                UPDATE_TOWAR.export_adt_c_opt = Boolean.Parse(dx.load_inistring("setup", "export_adt_c_opt"));
+                UPDATE_TOWAR.export_adt_c_desc = dx.load_inistring("setup", "export_adt_c_desc");
             }
             catch
             { }

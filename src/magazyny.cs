@@ -121,7 +121,7 @@ namespace FenbeNia
                 // Zero-width hidden column holding mag_Id, read back when saving.
                 listView1.Columns.Add("", 0, HorizontalAlignment.Left);
                 
-                baza = SYSTEM.LoadIni("setup", "navireo_baza").ToString();
+                baza = SYSTEM.LoadIni("setup", "navireo_baza");
 
                 dbase.SA("sl_Magazyn", "mag_Id>0");
                 int rows_count = dbase.GET_ROWS_COUNT();
@@ -161,8 +161,8 @@ namespace FenbeNia
                 // Writes two entries per warehouse: symbol to checked state, and row index to
                 // "id|checked", e.g. "0" = "5|True"; "num" stores the count so readers know how
                 // many indexed entries exist.
-                save_INI(listView1.Items[i].SubItems[1].Text.ToString(), listView1.Items[i].Checked.ToString());
-                save_INI(i.ToString(), listView1.Items[i].SubItems[3].Text.ToString()+"|"+listView1.Items[i].Checked.ToString());
+                save_INI(listView1.Items[i].SubItems[1].Text, listView1.Items[i].Checked.ToString());
+                save_INI(i.ToString(), listView1.Items[i].SubItems[3].Text+"|"+listView1.Items[i].Checked.ToString());
             }
             save_INI("num", num_w.ToString());
             // Disabled until the list is clicked again.

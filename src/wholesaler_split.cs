@@ -75,7 +75,7 @@ namespace FenbeNia
             navireo_pass=SYSTEM.LoadIni("setup", "navireo_pass");
             try
             {
-                bool tmp = bool.Parse(SYSTEM.LoadIni("setup", "navireo_move_ws").ToString());
+                bool tmp = bool.Parse(SYSTEM.LoadIni("setup", "navireo_move_ws"));
                 if (tmp == true)
                 {
                     // The lists are filled before Checked is set. Setting Checked to true raises
@@ -116,8 +116,8 @@ namespace FenbeNia
                     SYSTEM.SaveIni("navireo_move_ws", ws_move.Checked.ToString());
                     SYSTEM.SaveIni("navireo_ws_mag1_index", ws_mag1.SelectedIndex.ToString());
                     SYSTEM.SaveIni("navireo_ws_mag2_index", ws_mag2.SelectedIndex.ToString());
-                    SYSTEM.SaveIni("navireo_ws_cecha1", ws_cecha1.Text.ToString());
-                    SYSTEM.SaveIni("navireo_ws_cecha2", ws_cecha2.Text.ToString());
+                    SYSTEM.SaveIni("navireo_ws_cecha1", ws_cecha1.Text);
+                    SYSTEM.SaveIni("navireo_ws_cecha2", ws_cecha2.Text);
                     SaveMagInfo();
                 }
                 else
@@ -180,7 +180,7 @@ namespace FenbeNia
             }
             try
             {
-                SqlConnection conn = new SqlConnection("Server=" + navireo_server.ToString() + ";Database=" + navireo_base.ToString() + ";User ID=" + navireo_user.ToString() + ";Password=" + navireo_pass.ToString() + ";");
+                SqlConnection conn = new SqlConnection("Server=" + navireo_server + ";Database=" + navireo_base + ";User ID=" + navireo_user + ";Password=" + navireo_pass + ";");
                 // Position 0 is " -Brak - " (id 0), then the warehouses in mag_Symbol order.
                 da=new SqlDataAdapter("select * from sl_Magazyn order by mag_Symbol",conn);
                 ds=new DataSet();
@@ -201,7 +201,7 @@ namespace FenbeNia
                     // stands in the list. This raises SelectedIndexChanged and so enables the save
                     // button. A missing id leaves SelectedIndex at -1, and since -1 is not 0, the
                     // attribute box below is enabled.
-                    int zapisany = int.Parse(SYSTEM.LoadIni("setup", SYSTEM_save_magazyn).ToString());
+                    int zapisany = int.Parse(SYSTEM.LoadIni("setup", SYSTEM_save_magazyn));
                     for (int ii = 0; ii < ws_mag.Items.Count; ii++)
                     {
                         if (((MyComboBoxItem)ws_mag.Items[ii]).Value == zapisany)
