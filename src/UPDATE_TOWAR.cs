@@ -2202,14 +2202,14 @@ namespace FenbeNia
                         {
                             // Quantities are multiplied by the sales unit number; the whole part of
                             // the result counts toward the item stock.
-                            double hap = double.Parse(dbase.dax().Tables["tw_Stan"].Rows[cxl][0].ToString()) * mi;
-                            double hap1 = double.Parse(dbase.dax().Tables["tw_Stan"].Rows[cxl][1].ToString()) * mi;
+                            double stan = double.Parse(dbase.dax().Tables["tw_Stan"].Rows[cxl][0].ToString()) * mi;
+                            double rezerwacja = double.Parse(dbase.dax().Tables["tw_Stan"].Rows[cxl][1].ToString()) * mi;
                             test = int.Parse(dbase.dax().Tables["tw_Stan"].Rows[cxl][2].ToString());
                             order += "<st_magId" + cxl + ">" + test.ToString() + "</st_magId" + cxl + ">";
-                            order += "<st_Stan" + cxl + ">" + hap.ToString() + "</st_Stan" + cxl + ">";
-                            order += "<st_StanRez" + cxl + ">" + hap1.ToString() + "</st_StanRez" + cxl + ">";
-                            int lact_mag = (int)hap;
-                            int rez_mag = (int)hap1;
+                            order += "<st_Stan" + cxl + ">" + stan.ToString() + "</st_Stan" + cxl + ">";
+                            order += "<st_StanRez" + cxl + ">" + rezerwacja.ToString() + "</st_StanRez" + cxl + ">";
+                            int lact_mag = (int)stan;
+                            int rez_mag = (int)rezerwacja;
                             itemss_stock += (lact_mag - rez_mag);
                         }
                         else
@@ -2242,10 +2242,10 @@ namespace FenbeNia
                     {
                         try
                         {
-                            double hap = double.Parse(dbase.dax().Tables["tw_Stan"].Rows[counter][0].ToString()) * mi;
-                            double hap1 = double.Parse(dbase.dax().Tables["tw_Stan"].Rows[counter][1].ToString()) * mi;
-                            int lact_mag = (int)hap;
-                            int rez_mag = (int)hap1;
+                            double stan = double.Parse(dbase.dax().Tables["tw_Stan"].Rows[counter][0].ToString()) * mi;
+                            double rezerwacja = double.Parse(dbase.dax().Tables["tw_Stan"].Rows[counter][1].ToString()) * mi;
+                            int lact_mag = (int)stan;
+                            int rez_mag = (int)rezerwacja;
                             itemss_stock += (lact_mag - rez_mag);
                         }
                         catch
@@ -2288,8 +2288,8 @@ namespace FenbeNia
                         int sold_rows = dbase.GET_ROWS_COUNT();
                         if (sold_rows > 0)
                         {
-                            string[] hap = dbase.dax().Tables[0].Rows[0][0].ToString().Split(',');
-                            cpower = int.Parse(hap[0]);
+                            string[] sold = dbase.dax().Tables[0].Rows[0][0].ToString().Split(',');
+                            cpower = int.Parse(sold[0]);
                             try
                             {
                                 //usuwanie innych
@@ -2453,10 +2453,10 @@ namespace FenbeNia
                         double reduse2 = 0;
                         double reduce_exe = 0;
                         DateTime timeendednow = DateTime.Now;
-                        TimeSpan x4 = new TimeSpan();
+                        TimeSpan elapsed = new TimeSpan();
                         try
                         {
-                            x4 = timeendednow - UPD_startTime;
+                            elapsed = timeendednow - UPD_startTime;
                         }
                         catch
                         {
@@ -2465,7 +2465,7 @@ namespace FenbeNia
                         {
                             // Items per second so far; remaining time is the count left divided by
                             // that rate, e.g. 10 done in 20 s and 90 left gives 0.5/s and 180 s.
-                            reduse2 = position / x4.TotalSeconds;//ilosc bitow na sekunde
+                            reduse2 = position / elapsed.TotalSeconds;//ilosc bitow na sekunde
                             double reduse3 = (this.akt_line_rows_count - position);//co zostalo
                             // On the first tick the elapsed time can be zero, giving an infinite
                             // or NaN rate; TimeSpan.FromSeconds would then throw outside this try
@@ -2473,8 +2473,8 @@ namespace FenbeNia
                             reduce_exe = (reduse3 / reduse2);//czas potrzebny na dokonczenie
                         }
                         catch { }
-                        TimeSpan xxx = TimeSpan.FromSeconds(reduce_exe);
-                        sptx = xxx.Hours.ToString("00") + ":" + xxx.Minutes.ToString("00") + ":" + xxx.Seconds.ToString("00");
+                        TimeSpan to_end = TimeSpan.FromSeconds(reduce_exe);
+                        sptx = to_end.Hours.ToString("00") + ":" + to_end.Minutes.ToString("00") + ":" + to_end.Seconds.ToString("00");
                         UPD_to_end_time = "\nDo końca aktualizacji " + sptx + "\nWykonano " + procentx.ToString() + " %";
                         string promo_percent = null;
                         if (Boolean.Parse(item[2].ToString()))
@@ -2487,14 +2487,14 @@ namespace FenbeNia
                         }
                         string x = this.get_update_name(int.Parse(item[0]));
                         MainForm.TheMainForm.show_baloon("akt", "\n" + item[1].ToString() + "\n" + (this.pos + 1) + " z " + this.akt_line_rows_count + this.UPD_to_end_time);
-                        UPD_all_time = Math.Floor(x4.TotalSeconds);
-                        int me = int.Parse(item[0]);
-                        this.current_akt_ID = me;
+                        UPD_all_time = Math.Floor(elapsed.TotalSeconds);
+                        int id = int.Parse(item[0]);
+                        this.current_akt_ID = id;
                         // Blocks this UI tick until the item's worker thread ends, while still
                         // pumping messages inside UPDATE. The watchdog waits meanwhile, so its
                         // tick cannot start the run again over an item in progress.
                         this.timer.Stop();
-                        UPDATE(me);
+                        UPDATE(id);
                         this.timer.Start();
                         string ret_data = null;
                         if (this.get_update_error() == 0)
@@ -2512,7 +2512,7 @@ namespace FenbeNia
                                 else
                                 {
                                     ret_data = "Błąd aktualizacji";
-                                    log.save_error_log("Blad aktualizacji towaru" + me.ToString());
+                                    log.save_error_log("Blad aktualizacji towaru" + id.ToString());
                                 }
                             }
                             MainForm.TheMainForm.show_baloon("akt", "\nZaktualizowano poprawnie\n" + x + this.UPD_to_end_time);
@@ -2529,8 +2529,8 @@ namespace FenbeNia
                         }
                         /* listview with actual update status */
                         MainForm.TheMainForm.dane.ListView_Clear();
-                        string xz = timeendednow.Hour.ToString("00") + ":" + timeendednow.Minute.ToString("00") + ":" + timeendednow.Second.ToString("00");
-                        MainForm.TheMainForm.dane.LIST_ADD(x + "|" + ret_data + "|" + xz); //tlacz
+                        string time = timeendednow.Hour.ToString("00") + ":" + timeendednow.Minute.ToString("00") + ":" + timeendednow.Second.ToString("00");
+                        MainForm.TheMainForm.dane.LIST_ADD(x + "|" + ret_data + "|" + time); //tlacz
                         // The error counter is per item; it must be cleared before the next tick
                         // or every following item would report an error.
                         this.clear_update_error();
@@ -2716,17 +2716,17 @@ namespace FenbeNia
             int count = data_base.GET_ROWS_COUNT();
             for (int counter = 0; counter < count; counter++)
             {
-                string hap_cecha = data_base.dax().Tables["sl_CechaTw"].Rows[counter]["ctw_Nazwa"].ToString();
+                string cecha = data_base.dax().Tables["sl_CechaTw"].Rows[counter]["ctw_Nazwa"].ToString();
                 string[] names;
                 string name;
                 // Feature settings may hold a comma separated list of names.
                 if (UPDATE_TOWAR.WS_CECHA1.IndexOf(',') != (-1))
                 {
                     names = UPDATE_TOWAR.WS_CECHA1.Split(',');
-                    foreach (string yt in names)
+                    foreach (string entry in names)
                     {
-                        name = yt;//act
-                        if ((hap_cecha == name) && (UPDATE_TOWAR.WS_MAG1 > 0))
+                        name = entry;//act
+                        if ((cecha == name) && (UPDATE_TOWAR.WS_MAG1 > 0))
                         {
                             magazyn = WS_MAG1;
                             break;
@@ -2735,7 +2735,7 @@ namespace FenbeNia
                 }
                 else
                 {
-                    if (hap_cecha == UPDATE_TOWAR.WS_CECHA1 && UPDATE_TOWAR.WS_MAG1 > 0)
+                    if (cecha == UPDATE_TOWAR.WS_CECHA1 && UPDATE_TOWAR.WS_MAG1 > 0)
                     {
                         magazyn = WS_MAG1;
                     }
@@ -2743,10 +2743,10 @@ namespace FenbeNia
                 if (UPDATE_TOWAR.WS_CECHA2.IndexOf(',') != (-1))
                 {
                     names = UPDATE_TOWAR.WS_CECHA2.Split(',');
-                    foreach (string yt in names)
+                    foreach (string entry in names)
                     {
-                        name = yt;//act
-                        if ((hap_cecha == name) && (UPDATE_TOWAR.WS_MAG2 > 0))
+                        name = entry;//act
+                        if ((cecha == name) && (UPDATE_TOWAR.WS_MAG2 > 0))
                         {
                             magazyn = WS_MAG2;
                             break;
@@ -2755,7 +2755,7 @@ namespace FenbeNia
                 }
                 else
                 {
-                    if (hap_cecha == UPDATE_TOWAR.WS_CECHA2 && UPDATE_TOWAR.WS_MAG2 > 0)
+                    if (cecha == UPDATE_TOWAR.WS_CECHA2 && UPDATE_TOWAR.WS_MAG2 > 0)
                     {
                         magazyn = WS_MAG2;
                     }
