@@ -32,9 +32,8 @@ namespace FenbeNia
 
         public int load_ini(string section, string what)
         {
-            string odczyt_ini = null;
             Ini.IniFile MyIni = new Ini.IniFile(System.Environment.GetFolderPath(System.Environment.SpecialFolder.System) + "\\" + ini_name + ".ini");
-            odczyt_ini = MyIni.IniReadValue(section, what);
+            string odczyt_ini = MyIni.IniReadValue(section, what);
             // The key must hold an integer. An empty or non-numeric value makes Int32.Parse throw
             // FormatException.
             return Int32.Parse(odczyt_ini);

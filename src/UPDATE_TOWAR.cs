@@ -1719,7 +1719,7 @@ namespace FenbeNia
             return ret;
         }
         /// <summary>
-        /// Sends one row of the given table as tags named after column_name columns; the description is
+        /// Sends one row of the given table as tags named after its column_name list; the description is
         /// uploaded by FTP only when its MD5 differs from the stored one.
         /// </summary>
         public void upload_rekord(string komenda, string nazwa_bazy, string nazwa_where, int id_rekordu, int kind)
